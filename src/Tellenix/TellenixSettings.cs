@@ -1,0 +1,397 @@
+namespace BraveRel.Tellenix
+{
+    using System;
+    using System.CodeDom.Compiler;
+    using System.ComponentModel;
+    using System.Diagnostics;
+    using System.Resources;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Ink;
+    using System.Windows.Markup;
+    using System.Windows.Media;
+    using System.Windows.Media.Animation;
+    using System.Windows.Shapes;
+
+    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+    public class TellenixSettings : Window, IComponentConnector
+    {
+        internal TextBox txtStaticFile;
+        internal Button btnStaticFile;
+        internal TextBox txtPolledFile;
+        internal Button btnPolledFile;
+        internal TextBox txtPollingInterval;
+        internal TextBox txtNumberOfRetires;
+        internal RadioButton chkDisplayCountdownWindow;
+        internal RadioButton chkDisplayCountdownPanel;
+        internal CheckBox chkFixheight;
+        internal TextBox txtPanelHeight;
+        internal TextBox txtAirportDataPath;
+        internal Button btnAirportDataPathBrowse;
+        internal TextBox txtConnectorWidth;
+        internal System.Windows.Shapes.Rectangle rectConnectorColor;
+        internal Button btnConnectorColor;
+        internal Button btnManageCategories;
+        internal Button btnCornerClockStyle;
+        internal Button btnOK;
+        internal Button btnCancel;
+        private bool _contentLoaded;
+        private double m_fMapWidth = 500.0;
+        private System.Windows.Media.Color m_clrLineConnectorColor = System.Windows.Media.Color.FromArgb(0x80, 0xff, 0xff, 0xff);
+
+        public TellenixSettings()
+        {
+            this.InitializeComponent();
+        }
+
+        private void btnAirportDataPathBrowse_Click(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog {
+                Multiselect = false
+            };
+            bool? nullable = dialog.ShowDialog();
+            if ((nullable.GetValueOrDefault() == true) && nullable.HasValue)
+            {
+                this.txtAirportDataPath.Text = dialog.FileName;
+            }
+        }
+
+        private void btnConnectorColor_Click(object sender, RoutedEventArgs e)
+        {
+            BraveRel.CommonDialogs.ColorDialog.ColorPickerDialog dialog = new BraveRel.CommonDialogs.ColorDialog.ColorPickerDialog {
+                StartingColor = this.m_clrLineConnectorColor,
+                Owner = this
+            };
+            bool? nullable = dialog.ShowDialog();
+            if (nullable.HasValue && nullable.Value)
+            {
+                this.m_clrLineConnectorColor = dialog.SelectedColor;
+                this.rectConnectorColor.Fill = new SolidColorBrush(this.m_clrLineConnectorColor);
+            }
+        }
+
+        [DebuggerNonUserCode]
+        public void InitializeComponent()
+        {
+            if (!this._contentLoaded)
+            {
+                this._contentLoaded = true;
+                Uri resourceLocator = new Uri("/BraveRel;component/tellenix/tellenixsettings.xaml", UriKind.Relative);
+                Application.LoadComponent(this, resourceLocator);
+            }
+        }
+
+        private void OnClickBrowsePolledFile(object sender, RoutedEventArgs args)
+        {
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog {
+                Multiselect = false
+            };
+            bool? nullable = dialog.ShowDialog();
+            if ((nullable.GetValueOrDefault() == true) && nullable.HasValue)
+            {
+                this.txtPolledFile.Text = dialog.FileName;
+            }
+        }
+
+        private void OnClickBrowseStaticFile(object sender, RoutedEventArgs args)
+        {
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog {
+                Multiselect = false
+            };
+            bool? nullable = dialog.ShowDialog();
+            if ((nullable.GetValueOrDefault() == true) && nullable.HasValue)
+            {
+                this.txtStaticFile.Text = dialog.FileName;
+            }
+        }
+
+        private void OnClickCornerClockStyle(object sender, RoutedEventArgs e)
+        {
+            BraveRel.Controls.AEClockControl clock = new BraveRel.Controls.AEClockControl {
+                ClockSettings = new BraveRel.Controls.ClockSettings(App.g_AESpaceTimeData.DefaultCornerClockSettings, BraveRel.SpaceTime.SpaceTimeManager.GetCity("UTC", "EARTH"))
+            };
+            bool? nullable = new ClockProperties(clock, null, null, false) { Owner = Application.Current.Windows[0] }.ShowDialog();
+            if ((nullable.GetValueOrDefault() == true) && nullable.HasValue)
+            {
+                App.g_AESpaceTimeData.DefaultCornerClockSettings.CopySettings(clock.ClockSettings);
+            }
+        }
+
+        private void OnClickManageCategories(object sender, RoutedEventArgs args)
+        {
+            ManageCategories categories = new ManageCategories {
+                Owner = this,
+                MapWidth = this.m_fMapWidth
+            };
+            categories.ShowDialog();
+        }
+
+        private void OnClickOK(object sender, RoutedEventArgs args)
+        {
+            base.DialogResult = true;
+        }
+
+        [DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never)]
+        void IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                case 1:
+                    this.txtStaticFile = (TextBox) target;
+                    return;
+
+                case 2:
+                    this.btnStaticFile = (Button) target;
+                    this.btnStaticFile.Click += new RoutedEventHandler(this.OnClickBrowseStaticFile);
+                    return;
+
+                case 3:
+                    this.txtPolledFile = (TextBox) target;
+                    return;
+
+                case 4:
+                    this.btnPolledFile = (Button) target;
+                    this.btnPolledFile.Click += new RoutedEventHandler(this.OnClickBrowsePolledFile);
+                    return;
+
+                case 5:
+                    this.txtPollingInterval = (TextBox) target;
+                    return;
+
+                case 6:
+                    this.txtNumberOfRetires = (TextBox) target;
+                    return;
+
+                case 7:
+                    this.chkDisplayCountdownWindow = (RadioButton) target;
+                    return;
+
+                case 8:
+                    this.chkDisplayCountdownPanel = (RadioButton) target;
+                    return;
+
+                case 9:
+                    this.chkFixheight = (CheckBox) target;
+                    return;
+
+                case 10:
+                    this.txtPanelHeight = (TextBox) target;
+                    return;
+
+                case 11:
+                    this.txtAirportDataPath = (TextBox) target;
+                    return;
+
+                case 12:
+                    this.btnAirportDataPathBrowse = (Button) target;
+                    this.btnAirportDataPathBrowse.Click += new RoutedEventHandler(this.btnAirportDataPathBrowse_Click);
+                    return;
+
+                case 13:
+                    this.txtConnectorWidth = (TextBox) target;
+                    return;
+
+                case 14:
+                    this.rectConnectorColor = (System.Windows.Shapes.Rectangle) target;
+                    return;
+
+                case 15:
+                    this.btnConnectorColor = (Button) target;
+                    this.btnConnectorColor.Click += new RoutedEventHandler(this.btnConnectorColor_Click);
+                    return;
+
+                case 0x10:
+                    this.btnManageCategories = (Button) target;
+                    this.btnManageCategories.Click += new RoutedEventHandler(this.OnClickManageCategories);
+                    return;
+
+                case 0x11:
+                    this.btnCornerClockStyle = (Button) target;
+                    this.btnCornerClockStyle.Click += new RoutedEventHandler(this.OnClickCornerClockStyle);
+                    return;
+
+                case 0x12:
+                    this.btnOK = (Button) target;
+                    this.btnOK.Click += new RoutedEventHandler(this.OnClickOK);
+                    return;
+
+                case 0x13:
+                    this.btnCancel = (Button) target;
+                    return;
+            }
+            this._contentLoaded = true;
+        }
+
+        public double MapWidth
+        {
+            get
+            {
+                return this.m_fMapWidth;
+            }
+            set
+            {
+                this.m_fMapWidth = value;
+            }
+        }
+
+        public string AirportDataPath
+        {
+            get
+            {
+                return this.txtAirportDataPath.Text;
+            }
+            set
+            {
+                this.txtAirportDataPath.Text = value;
+            }
+        }
+
+        public int AOGCountdownPanelHeight
+        {
+            get
+            {
+                int num = Properties.Settings.Default.AOGCountdownPanelHeight;
+                try
+                {
+                    num = int.Parse(this.txtPanelHeight.Text);
+                }
+                catch
+                {
+                }
+                return num;
+            }
+            set
+            {
+                this.txtPanelHeight.Text = value.ToString();
+            }
+        }
+
+        public bool ForceAOGCountdownPanelHeight
+        {
+            get
+            {
+                return this.chkFixheight.IsChecked.Value;
+            }
+            set
+            {
+                this.chkFixheight.IsChecked = new bool?(value);
+            }
+        }
+
+        public double LineConnectorWidth
+        {
+            get
+            {
+                double num = Properties.Settings.Default.LineConnectorWidth;
+                try
+                {
+                    num = double.Parse(this.txtConnectorWidth.Text);
+                }
+                catch
+                {
+                }
+                return num;
+            }
+            set
+            {
+                this.txtConnectorWidth.Text = value.ToString();
+            }
+        }
+
+        public System.Windows.Media.Color LineConnectorColor
+        {
+            get
+            {
+                return this.m_clrLineConnectorColor;
+            }
+            set
+            {
+                this.m_clrLineConnectorColor = value;
+                this.rectConnectorColor.Fill = new SolidColorBrush(this.m_clrLineConnectorColor);
+            }
+        }
+
+        public string PolledLabelFilePath
+        {
+            get
+            {
+                return this.txtPolledFile.Text;
+            }
+            set
+            {
+                this.txtPolledFile.Text = value;
+            }
+        }
+
+        public int PollingInterval
+        {
+            get
+            {
+                int num = Properties.Settings.Default.LabelFilePollingInterval;
+                try
+                {
+                    num = int.Parse(this.txtPollingInterval.Text);
+                }
+                catch
+                {
+                }
+                return num;
+            }
+            set
+            {
+                this.txtPollingInterval.Text = value.ToString();
+            }
+        }
+
+        public int Retries
+        {
+            get
+            {
+                int num = Properties.Settings.Default.NumberOfPollingRetries;
+                try
+                {
+                    num = int.Parse(this.txtNumberOfRetires.Text);
+                }
+                catch
+                {
+                }
+                return num;
+            }
+            set
+            {
+                this.txtNumberOfRetires.Text = value.ToString();
+            }
+        }
+
+        public bool ShowAOGCountdownWindow
+        {
+            get
+            {
+                return this.chkDisplayCountdownWindow.IsChecked.Value;
+            }
+            set
+            {
+                if (value)
+                {
+                    this.chkDisplayCountdownWindow.IsChecked = true;
+                }
+                else
+                {
+                    this.chkDisplayCountdownPanel.IsChecked = true;
+                }
+            }
+        }
+
+        public string StaticLabelFilePath
+        {
+            get
+            {
+                return this.txtStaticFile.Text;
+            }
+            set
+            {
+                this.txtStaticFile.Text = value;
+            }
+        }
+    }
+}
