@@ -281,7 +281,7 @@ namespace BraveRel
 						Application.Current.Shutdown();
 						return;
 					}
-					ScreenSaverSettings pSettings = new ScreenSaverSettings();
+					BraveRel.Dialogs.ScreenSaverSettings pSettings = new BraveRel.Dialogs.ScreenSaverSettings();
 					pSettings.ShowDialog();
 					g_bScreenSaverMode = true;
 				}

@@ -88,6 +88,6 @@ namespace BraveRel.Controls
         DateTime m_dtLastImageUpdate = DateTime.UtcNow.AddDays(-1.0);
         bool m_bIncludeSubfolders = false;
         bool m_bShuffleImages = false;
-        SlideShowTransition m_slideShowTransition = null;
+        SlideShowTransition m_slideShowTransition = SlideShowTransition.None;
     }
 }

@@ -493,7 +493,7 @@ namespace BraveRel.Controls
 						double x = 0;
 						double y = 0;
 						map.GeoToScreen(clockSettings.LabelSettings.Longitude,
-						  clockSettings.LabelSettings.Latitude, out x, out y);
+						  clockSettings.LabelSettings.Latitude, ref x, ref y);
 						slb.LogicalX = x;
 						slb.LogicalY = y;
 						Canvas.SetLeft(slb, x);
@@ -515,7 +515,7 @@ namespace BraveRel.Controls
 					double x = 0;
 					double y = 0;
 					map.GeoToScreen(siteLabelSettings.Longitude,
-					  siteLabelSettings.Latitude, out x, out y);
+					  siteLabelSettings.Latitude, ref x, ref y);
 					slb.LogicalX = x;
 					slb.LogicalY = y;
 					Canvas.SetLeft(slb, x);

@@ -1,4 +1,3 @@
-using BraveRel.City;
 using BraveRel.SpaceTime;
 using System;
 using System.Globalization;

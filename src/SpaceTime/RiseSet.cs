@@ -113,7 +113,7 @@ namespace BraveRel.SpaceTime
 			{
 				// This reads the fields, not the properties, so it only reflects values already
 				// computed by an earlier access to Sunrise, Sunset or another sun property.
-				if (m_rsiSunrise.SpecialCase == RiseSetSpecial.NORMAL && m_rsiSunset.SpecialCase == RiseSetSpecial.NORMAL)
+				if (m_rsiSunrise.SpecialCase == RiseSetSpecial.NONE && m_rsiSunset.SpecialCase == RiseSetSpecial.NONE)
 				{
 					if (m_rsiSunset.EventTime < m_rsiSunrise.EventTime)
 					{
@@ -983,7 +983,7 @@ namespace BraveRel.SpaceTime
 				m[2] = normalize(m[2], 0.0, 1.0);
 
 				int nIndex;
-				if (Flags[i] == (int)RiseSetSpecial.NORMAL)
+				if (Flags[i] == (int)RiseSetSpecial.NONE)
 				{
 					//	Return all values
 					nIndex = 3;
@@ -1038,7 +1038,7 @@ namespace BraveRel.SpaceTime
 					}
 				}
 
-				if (Flags[i] == (int)RiseSetSpecial.NORMAL)
+				if (Flags[i] == (int)RiseSetSpecial.NONE)
 				{
 					//	Make sure results are in range 0-1
 					for (int j = 1; j <= 2; j++)

@@ -1180,7 +1180,7 @@ namespace BraveRel.SpaceTime
                 sls.SubTextLabel = "";
                 sls.UseAutoLabelPlacement = true;
                 sls.DisplayPositionDot = true;
-                sls.LabelPosition = SiteLabelSettings.SiteLabelPosition.LowerRight;
+                sls.LabelPosition = BraveRel.Controls.SiteLabelSettings.SiteLabelPosition.LowerRight;
                 sls.SiteLabelStyleDisplayName = "Default";
                 m_alSiteLabelSettings.Add(sls);
                 slsNew = sls;
