@@ -62,6 +62,12 @@ namespace BraveRel {
             this.MouseRightButtonDown += new System.Windows.Input.MouseButtonEventHandler (this.AEWindow_MouseRightButtonDown);
             this.AddHandler(Controls.TrayControl.MoreInformationClockChangedEvent, new System.Windows.RoutedEventHandler(MoreInfoChanged));
             this.AddHandler(Controls.TrayControl.WeatherClockChangedEvent, new System.Windows.RoutedEventHandler(WeatherChanged));
+            this.AddHandler(Controls.SiteCanvas.MoreInfoEvent, new System.Windows.RoutedEventHandler(MoreInfoClicked));
+            this.AddHandler(Controls.SiteCanvas.WeatherEvent, new System.Windows.RoutedEventHandler(WeatherClicked));
+            this.AddHandler(Controls.SiteCanvas.TimeDiffEvent, new System.Windows.RoutedEventHandler(m_MapControl_TimeDiff));
+            this.AddHandler(Controls.SiteCanvas.TimeDiffGroupEvent, new System.Windows.RoutedEventHandler(m_MapControl_TimeDiffGroup));
+            this.AddHandler(Controls.SiteCanvas.EditLabelEvent, new System.Windows.RoutedEventHandler(OnEditLabel));
+            this.AddHandler(Controls.SiteCanvas.DeleteLabelEvent, new System.Windows.RoutedEventHandler(OnDeleteLabel));
 
             // A saved Minimized state is deferred rather than applied here, because
             // Window_StateChanged hides the window on minimize and the window has no source yet.
@@ -563,12 +569,15 @@ namespace BraveRel {
             m_TrayControl.DateTime = dt;
             m_MapControl.DateTime = dt;
 
+            if (m_countdownWindow != null) {
+                m_countdownWindow.SetTheTime (dt);
+            }
+
             // for evaluation versions, update the days remaining in the caption once a day
             if ((SpaceTime.SpaceTimeManager.g_strTimeZoneVersion [3] == 'E') && (SpaceTime.SpaceTimeManager.g_strTimeZoneVersion [20] == 'A')) {
-                // Year 1900 means no update yet. Comparing DayOfYear skips the refresh when the
-                // year rolls over, for example from day 365 to day 1.
+                // Year 1900 means no update yet.
                 if ((Tools.TimeZoneVersion.g_dtLastEvalUpdate.Year == 1900) || 
-                    (DateTime.Now.DayOfYear > Tools.TimeZoneVersion.g_dtLastEvalUpdate.DayOfYear)) {
+                    (DateTime.Now.Date > Tools.TimeZoneVersion.g_dtLastEvalUpdate.Date)) {
                     // The days are counted against local time; for example, 10.5 days to expiry
                     // shows as "10 days remaining".
                     TimeSpan ts = Tools.TimeZoneVersion.g_dtEvalExpires - DateTime.Now;
@@ -653,6 +662,11 @@ namespace BraveRel {
 				// Set the never painted flag to false
                 
 				m_bNeverRendered = false;
+
+				// A due update check opens once the window is first drawn.
+				if (Dialogs.CheckForUpdates.IsItTimeForUpdateCheck ()) {
+					Dispatcher.BeginInvoke (new Action (() => new Dialogs.CheckForUpdates () { Owner = this }.ShowDialog ()));
+				}
             }
 
 			// Call base to continue paint
@@ -1328,7 +1342,42 @@ namespace BraveRel {
             BuildTrayIconMenu ();
         }
 
+        private Tellenix.AOGCountdownWindow m_countdownWindow = null;
+
         private void ShowCountdownWindow_Click (object sender, RoutedEventArgs e) {
+            if (m_countdownWindow == null) {
+                m_countdownWindow = new Tellenix.AOGCountdownWindow () { Owner = this };
+                m_countdownWindow.Closed += delegate { m_countdownWindow = null; };
+                m_countdownWindow.UpdateCountdownPanel ();
+            }
+            m_countdownWindow.Show ();
+        }
+
+        private void ShowClockGroups (object sender, RoutedEventArgs e) {
+            new Dialogs.ClockGroups () { Owner = this, MapControl = m_MapControl, TrayControl = m_TrayControl }.ShowDialog ();
+        }
+
+        private void ShowSortClocks (object sender, RoutedEventArgs e) {
+            if (new Dialogs.SortClocks () { Owner = this }.ShowDialog () == true) {
+                m_TrayControl.ClockSort = Controls.ClockSort.User;
+                m_TrayControl.LayoutClocks (true);
+            }
+        }
+
+        private void ShowPreferences (object sender, RoutedEventArgs e) {
+            new Dialogs.Preferences () { Owner = this }.ShowDialog ();
+        }
+
+        private void ShowEnterKey (object sender, RoutedEventArgs e) {
+            new Dialogs.EnterKey () { Owner = this }.ShowDialog ();
+        }
+
+        private void ShowCheckForUpdates (object sender, RoutedEventArgs e) {
+            new Dialogs.CheckForUpdates (true) { Owner = this }.ShowDialog ();
+        }
+
+        private void ShowAbout (object sender, RoutedEventArgs e) {
+            new Dialogs.About () { Owner = this }.ShowDialog ();
         }
     }
 }
