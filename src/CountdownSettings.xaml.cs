@@ -82,15 +82,17 @@ namespace BraveRel {
 
 			media.MediaOpened += media_MediaOpened;
 			media.MediaEnded += media_MediaEnded;
+			media.MediaFailed += media_MediaFailed;
 
 			dateControl.ValueChanged += dateControl_ValueChanged;
 			timeControl.ValueChanged += timeControl_ValueChanged;
 
 			// The dialog edits a copy of the defaults, so cancelling leaves the defaults
-			// unchanged.
+			// unchanged; the copy gets its own ID.
 			ClockSettings t = new ClockSettings();
 
 			t.CopySettings(App.g_AESpaceTimeData.DefaultCountdownClockSettings);
+			t.ID = Guid.NewGuid();
 
 			ClockSettings = t;
             m_bInitializing = false;
@@ -308,10 +310,12 @@ namespace BraveRel {
 			ClockSettings.City = BraveRel.SpaceTime.SpaceTimeManager.GetCity( strCity );
 			ClockSettings.CountdownClockSettings.AnnualEvent = chkAnnualEvent.IsChecked.Value;
 			
-			// A new clock is added to the list. An existing one is updated in place, so anything
-			// holding that instance sees the changes.
+			// A new clock is added to the list once, as a copy that later Applies update in place
+			// like an existing one, so anything holding that instance sees the changes.
 			if (m_clockSettingsInitial == null) {
-				App.g_AESpaceTimeData.CountdownSettings.Add(ClockSettings);
+				m_clockSettingsInitial = new ClockSettings();
+				m_clockSettingsInitial.CopySettings(ClockSettings);
+				App.g_AESpaceTimeData.CountdownSettings.Add(m_clockSettingsInitial);
 			}
 			else {
 				m_clockSettingsInitial.CopySettings(ClockSettings);

@@ -350,7 +350,7 @@ namespace BraveRel
         }
     }
 
-    [ValueConversion(typeof(Double), typeof(Double))]
+    [ValueConversion(typeof(Double), typeof(Thickness))]
     public class CloseButtonMarginConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -359,7 +359,7 @@ namespace BraveRel
             Double windowSize = (Double)value;
             // The margin is 4.2% of the window width, for example 8.4 on each side for a width of
             // 200. ConvertBack returns null because these bindings only go one way.
-            return windowSize / 1000.0 * 42.0;
+            return new Thickness(windowSize / 1000.0 * 42.0);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -159,22 +159,21 @@ namespace BraveRel
 
 			ClockSettings clockSettings = App.g_AESpaceTimeData.ClockSettings[m_nCurrentClockIndex];
 
-			// The scan runs forward to the end of the list only and does not wrap. If no later
-			// clock is in the group, the clock at the wrapped index is returned even though it is
-			// outside the group, and the index is left at Count so the next call wraps to 0.
+			// The scan wraps round the list once; if no clock is in the group, the clock at the
+			// starting index is returned.
 			if (clockSettings.GroupName != Properties.Settings.Default.SelectedClockGroupName)
 			{
 				// Find the next clock in the group
 
-				while (m_nCurrentClockIndex < App.g_AESpaceTimeData.ClockSettings.Count)
+				for (int n = 1; n < App.g_AESpaceTimeData.ClockSettings.Count; n++)
 				{
-					if (App.g_AESpaceTimeData.ClockSettings[m_nCurrentClockIndex].GroupName == Properties.Settings.Default.SelectedClockGroupName)
+					int i = (m_nCurrentClockIndex + n) % App.g_AESpaceTimeData.ClockSettings.Count;
+					if (App.g_AESpaceTimeData.ClockSettings[i].GroupName == Properties.Settings.Default.SelectedClockGroupName)
 					{
-						clockSettings = App.g_AESpaceTimeData.ClockSettings[m_nCurrentClockIndex];
+						clockSettings = App.g_AESpaceTimeData.ClockSettings[i];
+						m_nCurrentClockIndex = i;
 						break;
 					}
-
-					m_nCurrentClockIndex += 1;
 				}
 			}
 
@@ -214,10 +213,9 @@ namespace BraveRel
 
 			GoFullScreen();
 
-			// A clock is drawn only if clocks exist and a ClockID is set. Countdown mode also
-			// depends on ClockID being set, even though it loads CountdownID.
-			if (App.g_AESpaceTimeData.ClockSettings.Count > 0 && 
-				App.g_AESpaceTimeData.ScreenSaverSettings.ClockID != Guid.Empty && 
+			// A clock is drawn only if the clock (or, in countdown mode, the countdown) is set.
+			if ((App.g_AESpaceTimeData.ScreenSaverSettings.ScreenSaverContent == ScreenSaverContent.Clock ?
+				 App.g_AESpaceTimeData.ScreenSaverSettings.ClockID : App.g_AESpaceTimeData.ScreenSaverSettings.CountdownID) != Guid.Empty && 
 				App.g_AESpaceTimeData.ScreenSaverSettings.ScreenSaverContent != ScreenSaverContent.Map)
 			{
 				// Must be either ScreenSaverContent.Clock or ScreenSaverContent.Countdown-the clock is drawn either way
@@ -255,7 +253,7 @@ namespace BraveRel
 				SetUpMap(fContentSize);
 			}
 
-			if (App.g_AESpaceTimeData.ScreenSaverSettings.MovementOption == MovementOption.MoveOnInterval)
+			if (App.g_AESpaceTimeData.ScreenSaverSettings.MovementOption == MovementOption.Animate)
 			{
 				NewHorizontalAnimation();
 				NewVerticalAnimation();
