@@ -132,38 +132,24 @@ namespace BraveRel.Controls
         private static void OnWeatherClockChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TrayControl tray = (TrayControl)d;
-            tray.m_CurrentConditions.ClockSettings = tray.WeatherClock;
+            // The conditions control takes the city's weather from the shared cache (the seven
+            // day forecast follows it), filled by the clock and label fetchers; a city nobody
+            // fetches yet gets its own fetch here.
             tray.m_CurrentConditions.WeatherConditions = null;
-            tray.m_SevenDayForecast.WeatherConditions = null;
+            tray.m_CurrentConditions.ClockSettings = tray.WeatherClock;
             if (tray.WeatherClock != null)
             {
                 Properties.Settings.Default.WeatherClockSettingsID = tray.WeatherClock.ID;
-                // The weather arrives through the shared cache, filled by the clock and label
-                // fetchers; a city nobody fetches yet gets its own fetch here.
-                if (App.g_AESpaceTimeData.GetWeatherConditionsByID(tray.WeatherClock.ID) == null)
+                if (TimeZoneVersion.g_bWeatherUnlocked && App.g_AESpaceTimeData.GetWeatherConditionsByID(tray.WeatherClock.ID) == null)
                 {
                     new WeatherFetcher(tray, tray.WeatherClock);
                 }
-                tray.UpdateWeather();
                 if (tray.tabWeather.Visibility == Visibility.Visible)
                 {
                     tray.tabTray.SelectedItem = tray.tabWeather;
                 }
             }
             tray.RaiseEvent(new RoutedEventArgs(WeatherClockChangedEvent, tray));
-        }
-
-        private void UpdateWeather()
-        {
-            if (WeatherClock != null)
-            {
-                WeatherDocument wd = App.g_AESpaceTimeData.GetWeatherConditionsByID(WeatherClock.ID);
-                if (wd != null && wd != m_CurrentConditions.WeatherConditions)
-                {
-                    m_CurrentConditions.WeatherConditions = wd;
-                    m_SevenDayForecast.WeatherConditions = wd;
-                }
-            }
         }
 
         public ClockSettings LeftClock
@@ -262,7 +248,6 @@ namespace BraveRel.Controls
                 }
 
                 m_CurrentConditions.DateTime = value;
-                UpdateWeather();
 
                 // The time bars and sun data move once a minute.
                 if (value.Second == 0)
