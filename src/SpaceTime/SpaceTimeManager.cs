@@ -42,7 +42,7 @@ namespace BraveRel.SpaceTime
 
         public static WeatherLocationList g_lstWeatherLocations = null;
         public static string g_strAccuWeatherInternationalURL = "http://wwwa.accuweather.com/world-index-forecast.asp?partner=braverel&locCode=";
-        public static string g_strAccuWeatherServiceURL = "http://braverel.accuweather.com/widget/braverel/weather-data.asp?location=";
+        public static string g_strAccuWeatherServiceURL = System.Configuration.ConfigurationManager.AppSettings["WeatherServiceURL"] ?? "http://braverel.accuweather.com/widget/braverel/weather-data.asp?location=";
         public static int g_nWeatherUpdateSeconds = 3600;
         public static int g_nTimeShadeUpdateSeconds = 240;
         /// <summary>

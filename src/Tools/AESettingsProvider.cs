@@ -24,6 +24,10 @@ namespace BraveRel.Tools
 
 	    private void SetSettingsPath()
         {
+            // The per-user configuration file, the one App copies older settings into and
+            // deletes on /reset.
+            m_strSettingsPath = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
+            System.IO.Directory.CreateDirectory(BraveRel.Properties.Settings.GetPath(m_strSettingsPath));
         }
 
 	    public override string ApplicationName
