@@ -327,8 +327,8 @@ namespace BraveRel.SpaceTime
                             }
 
                             // When the weather lookup is locked or finds nothing, the saved
-                            // alternative key is used instead.
-                            if (city.WeatherLocation == null)
+                            // alternative key, if any, is used instead.
+                            if (city.WeatherLocation == null && cs.AltWeatherLocKey.Length > 0)
                             {
                                 GetAltWeatherLocation(city, cs.AltWeatherLocKey);
                             }

@@ -477,9 +477,11 @@ namespace BraveRel.SpaceTime
             WeatherLocation objWeatherLocation = null;
             if (BraveRel.Tools.TimeZoneVersion.g_bWeatherUnlocked == true)
             {
+                // Only the weather list is loaded here: weather may have been unlocked after
+                // start-up, and reloading every list would drop the user-added cities.
                 if (g_lstWeatherLocations == null)
                 {
-                    SpaceTimeManager.InitializeStaticData();
+                    g_lstWeatherLocations = new WeatherLocationList(g_strAppPath + g_strWeatherDataPath);
                 }
 
                 objWeatherLocation = g_lstWeatherLocations.GetWeatherLocation(strCountryCode, strCity, strStateCode);
@@ -492,9 +494,11 @@ namespace BraveRel.SpaceTime
             WeatherLocation objWeatherLocation = null;
             if (BraveRel.Tools.TimeZoneVersion.g_bWeatherUnlocked == true)
             {
+                // Only the weather list is loaded here: weather may have been unlocked after
+                // start-up, and reloading every list would drop the user-added cities.
                 if (g_lstWeatherLocations == null)
                 {
-                    SpaceTimeManager.InitializeStaticData();
+                    g_lstWeatherLocations = new WeatherLocationList(g_strAppPath + g_strWeatherDataPath);
                 }
 
                 objWeatherLocation = g_lstWeatherLocations.GetWeatherLocation(strAPILocationCode);
@@ -503,29 +507,30 @@ namespace BraveRel.SpaceTime
         }
 
         /// <summary>
-        /// Unlike the other getters, this sorts the shared g_lstWeatherLocations in place and
-        /// returns that same instance. Every holder sees the new order.
+        /// Returns a sorted copy: the lookups above need g_lstWeatherLocations to stay in its
+        /// country order.
         /// </summary>
         public static List<WeatherLocation> GetWeatherLocationValueList(string strSortKey, bool bReverse)
         {
             if (g_lstWeatherLocations == null)
             {
-                SpaceTimeManager.InitializeStaticData();
+                g_lstWeatherLocations = new WeatherLocationList(g_strAppPath + g_strWeatherDataPath);
             }
+            List<WeatherLocation> lstWL = new List<WeatherLocation>(g_lstWeatherLocations);
             
             WeatherLocation.gstrWeatherLocationSortKey = strSortKey;
 
             if (bReverse)
             {
                 IComparer<WeatherLocation> wlRevSort = new WeatherLocationReverseSort();
-                g_lstWeatherLocations.Sort(wlRevSort);
+                lstWL.Sort(wlRevSort);
             }
             else
             {
-                g_lstWeatherLocations.Sort();
+                lstWL.Sort();
             }
 
-            return g_lstWeatherLocations;
+            return lstWL;
         }
         #endregion
     }
