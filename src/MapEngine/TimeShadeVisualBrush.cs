@@ -168,6 +168,8 @@ namespace BraveRel.MapEngine
             // The y of 512 is half the default 1024 height, so this test assumes that height.
             System.Windows.Point pt1 = new System.Windows.Point(ComputeMidnightXPosition(), 512);
             System.Windows.Media.PathGeometry pg = CreateClipRegion(alClipPoints1);
+            // The point is put through the region's zoom like the clip polygon.
+            pt1 = pg.Transform.Transform(pt1);
             if (pg.FillContains(pt1))
                 return true;
             return false;

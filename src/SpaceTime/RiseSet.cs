@@ -434,6 +434,8 @@ namespace BraveRel.SpaceTime
 				else
 				{
 					TimeSpan ts = Sunset.EventTime - Sunrise.EventTime;
+					if (ts.Ticks < 0)
+						ts += new TimeSpan(24, 0, 0);
 					// Only the Hours and Minutes components are shown. Values of 24 h or more
 					// would drop the day part.
 					return (ts.Hours.ToString() + ":" + ts.Minutes.ToString("D2") + " h:m");

@@ -422,7 +422,8 @@ namespace BraveRel.SpaceTime
                     }
                 }
             }
-            m_dtEventDate = dt;
+            // A rule time of 24:00 (one whole day) is 00:00 of the next day.
+            m_dtEventDate = dt.AddDays(spanRuleAt.Days);
 
         }
 
