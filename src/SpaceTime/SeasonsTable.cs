@@ -17,26 +17,24 @@ namespace BraveRel.SpaceTime
 
         public static DateTime GetNextWinter() { return GetNextSeason(3); }
 
-        public static DateTime GetNextNewMoon()
-        {
-            MoonData md = new Moon(new AstroTime(DateTime.UtcNow)).GetMoonData();
-            return new AstroTime(md.NextNewMoon).DT;
-        }
+        public static DateTime GetNextNewMoon() { return GetNextMoonPhase(true); }
+
+        public static DateTime GetNextFullMoon() { return GetNextMoonPhase(false); }
 
         /// <summary>
-        /// The full moon of this lunation, or of the next one when it has passed.
+        /// The new moon ending, or the full moon of, the lunation found by Moon's phase search;
+        /// when it has already passed, the search goes on half a lunation later.
         /// </summary>
-        public static DateTime GetNextFullMoon()
+        private static DateTime GetNextMoonPhase(bool bNewMoon)
         {
             DateTime dtNow = DateTime.UtcNow;
-            MoonData md = new Moon(new AstroTime(dtNow)).GetMoonData();
-            DateTime dtFull = new AstroTime(md.FullMoon).DT;
-            if (dtFull <= dtNow)
+            for (DateTime dt = dtNow; ; dt = dt.AddDays(15))
             {
-                md = new Moon(new AstroTime(new AstroTime(md.NextNewMoon).DT.AddDays(1))).GetMoonData();
-                dtFull = new AstroTime(md.FullMoon).DT;
+                MoonData md = new Moon(new AstroTime(dt)).GetMoonData();
+                DateTime dtPhase = new AstroTime(bNewMoon ? md.NextNewMoon : md.FullMoon).DT;
+                if (dtPhase > dtNow)
+                    return dtPhase;
             }
-            return dtFull;
         }
 
         /// <summary>
