@@ -104,8 +104,8 @@ namespace BraveRel.SpaceTime
                 //to hold the first right country index
                 int i = 0;
                 // Reached only with an empty state code; a non-empty one returns a US location and
-                // ignores the country. The city search runs from the first entry of the country to
-                // the end of the list.
+                // ignores the country. The city search runs from the first entry of the country and
+                // takes only a city of that country.
                 bool bFound = false; 
 
                 //iterate to find first right country index
@@ -135,7 +135,7 @@ namespace BraveRel.SpaceTime
                     //retrieve current weather location instance based on array index
                     WeatherLocation wthLoc = this[i];
                     //compare the current weather location's city-name value
-                    if (wthLoc.City == strCity)
+                    if (wthLoc.City == strCity && wthLoc.CountryCode == strCountryCode)
                         return this[i];
                 }
 
@@ -160,9 +160,8 @@ namespace BraveRel.SpaceTime
             {
                 //to hold the correct region index
                 int i = 0;
-                // Each search resumes where the one before stopped. So only entries after the
-                // first region match are checked for country, and so on; the order of the list
-                // decides what is found.
+                // Each search resumes where the one before stopped; the city search then checks all
+                // four parts, so only the location the code names is returned.
                 bool bFound = false;
 
                 //iterate to find first right region
@@ -239,7 +238,7 @@ namespace BraveRel.SpaceTime
                     WeatherLocation wthLoc = this[i];                        
 
                     //compare the current weather location's city-name value
-                    if (wthLoc.City == strAPILocationComponents[3])
+                    if (wthLoc.City == strAPILocationComponents[3] && wthLoc.AdminCode == strAPILocationComponents[2] && wthLoc.CountryCode == strAPILocationComponents[1] && wthLoc.Region == strAPILocationComponents[0])
                         return this[i];
                 }
 
