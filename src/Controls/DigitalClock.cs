@@ -231,6 +231,24 @@ namespace BraveRel.Controls
         #endregion
     }
 
+    /// <summary>
+    /// Hides a part (24-hour mark, AM/PM) on countdown clocks.
+    /// </summary>
+    [ValueConversion(typeof(ClockSettings), typeof(Visibility))]
+    public class IsCountdownNoVisibilityConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            ClockSettings cs = value as ClockSettings;
+            return (cs != null && cs.IsCountdownClock) ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return null;
+        }
+    }
+
 /// <summary>
 /// Settings kept for the screen saver as a whole. Defaults are set on the fields, so a new instance
 /// or one deserialized without these values starts with them.
