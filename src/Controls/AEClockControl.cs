@@ -131,20 +131,18 @@ namespace BraveRel.Controls
                 clock.AstroTime = new AstroTime(clockSettings.City, System.DateTime.UtcNow);
                 if (clock.ClockSettings.VaryGlowColor == VaryGlowColor.ByMinute)
                 {
-                    // clock.DateTime is read here, and it may still hold its default rather than
-                    // the AstroTime just assigned.
-                    clock.ClockSettings.GlowColor = ColorUtilities.ColorFromMinute(clock.DateTime.Minute);
+                    clock.ClockSettings.GlowColor = ColorUtilities.ColorFromMinute(clock.AstroTime.LocalTime.Minute);
                 }
 
                 if (clock.ClockSettings.VaryGlowColor == VaryGlowColor.ByHour)
                 {
                     if (clock.Flags.Contains("_24Hour_"))
                     {
-                        clock.ClockSettings.GlowColor = ColorUtilities.ColorFromHour(clock.DateTime.Hour, true);
+                        clock.ClockSettings.GlowColor = ColorUtilities.ColorFromHour(clock.AstroTime.LocalTime.Hour, true);
                     }
                     else
                     {
-                        clock.ClockSettings.GlowColor = ColorUtilities.ColorFromHour(clock.DateTime.Hour, false);
+                        clock.ClockSettings.GlowColor = ColorUtilities.ColorFromHour(clock.AstroTime.LocalTime.Hour, false);
                     }                    
                 }                
                 clock.GlowColor = clockSettings.GlowColor;
@@ -530,11 +528,11 @@ namespace BraveRel.Controls
 
                     // FreezeTime is refreshed on every tick while time is frozen. Otherwise it is
                     // refreshed once more than g_nTimeShadeUpdateSeconds have passed since
-                    // m_dtLastTimeShadeUpdate. That field is only set at construction here, so
-                    // once the interval first elapses the condition stays true.
+                    // m_dtLastTimeShadeUpdate.
                     if (App.g_ndtFreezeTime.HasValue ||
                         DateTime.UtcNow > m_dtLastTimeShadeUpdate + TimeSpan.FromSeconds(SpaceTimeManager.g_nTimeShadeUpdateSeconds))
                     {
+                        m_dtLastTimeShadeUpdate = DateTime.UtcNow;
                         if (App.g_ndtFreezeTime.HasValue)
                         {
                             FreezeTime = App.g_ndtFreezeTime.Value;
@@ -563,7 +561,7 @@ namespace BraveRel.Controls
                     {
                         if (ClockSettings.VaryGlowColor == VaryGlowColor.ByMinute)
                         {
-                            ClockSettings.GlowColor = ColorUtilities.ColorFromMinute(AstroTime.DT.Minute);
+                            ClockSettings.GlowColor = ColorUtilities.ColorFromMinute(AstroTime.LocalTime.Minute);
                             GlowColor = ClockSettings.GlowColor;
 
                             Trace.WriteLine("Updating glow color by minute: " + ClockSettings.ID.ToString() + ", name: " + ClockSettings.CityKey);
@@ -571,17 +569,17 @@ namespace BraveRel.Controls
                         
                         // By-hour colour changes only at minute zero and second zero, so at most
                         // once per hour. The "_24Hour_" flag selects the 24-hour colour mapping.
-                        if (AstroTime.DT.Minute == 0 && AstroTime.DT.Second == 0)
+                        if (AstroTime.LocalTime.Minute == 0 && AstroTime.DT.Second == 0)
                         {
                             if (ClockSettings.VaryGlowColor == VaryGlowColor.ByHour)
                             {
                                 if (this.Flags.Contains("_24Hour_"))
                                 {
-                                    ClockSettings.GlowColor = ColorUtilities.ColorFromHour(AstroTime.DT.Hour, true);
+                                    ClockSettings.GlowColor = ColorUtilities.ColorFromHour(AstroTime.LocalTime.Hour, true);
                                 }
                                 else
                                 {
-                                    ClockSettings.GlowColor = ColorUtilities.ColorFromHour(AstroTime.DT.Hour, false);
+                                    ClockSettings.GlowColor = ColorUtilities.ColorFromHour(AstroTime.LocalTime.Hour, false);
                                 }
                                 GlowColor = ClockSettings.GlowColor;
                             }

@@ -70,7 +70,7 @@ namespace BraveRel.Controls
                 // This assignment runs the time callback, so the astro and rise/set data are
                 // rebuilt for the new city. If the value equals the current one, no callback
                 // fires.
-                ctrl.CurrentTime = DateTime.Now;
+                ctrl.CurrentTime = DateTime.UtcNow;
                 // An empty state code hides both the label and the value. Hidden keeps their
                 // layout space.
                 if (ctrl.MoreInformationClock.City.StateCode.Length == 0)

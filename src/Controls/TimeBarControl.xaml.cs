@@ -60,7 +60,7 @@ namespace BraveRel.Controls
             {
                 // Setting CurrentTime runs OnDateTimeInvalidated, which redraws the bar. A new
                 // clock therefore causes an immediate redraw at the present time.
-                tbc.CurrentTime = DateTime.Now;
+                tbc.CurrentTime = DateTime.UtcNow;
             }
         }
 
@@ -80,7 +80,7 @@ namespace BraveRel.Controls
 
             if (tbc.TimeBarBottomClock != null)
             {
-                tbc.CurrentTime = DateTime.Now;
+                tbc.CurrentTime = DateTime.UtcNow;
                 // This mirrors the markers vertically about y = 25 and moves the bar to the top of
                 // the outer canvas. It is never undone, so it takes effect only once per control,
                 // even if the bottom clock is later cleared.
@@ -169,7 +169,7 @@ namespace BraveRel.Controls
             else
             {
                 // The right placement switches to the left when the text would run past the bar.
-                if ((rectTextObj.Right + 2 * m_nTextPadding) > m_nLogicalWidth)
+                if ((fPos + rectTextObj.Right + 2 * m_nTextPadding) > m_nLogicalWidth)
                 {
                     bLeft = true;
                 }
@@ -557,9 +557,8 @@ namespace BraveRel.Controls
                 // Set the sSetText on the top row.
 
                 {
-                    // The weekday is taken from the sunrise event, not from sunset.
                     string sSetText = riseset.Sunset.EventTime.ToString("t", DateTimeFormatInfo.CurrentInfo) + " " +
-                                      riseset.Sunrise.EventTime.ToString("dddd", DateTimeFormatInfo.CurrentInfo);
+                                      riseset.Sunset.EventTime.ToString("dddd", DateTimeFormatInfo.CurrentInfo);
                     strTopSunsetText.Text = sSetText;
 
                     fMSunset = ComputeTimePos(riseset.Sunset.EventTime);
@@ -748,9 +747,7 @@ namespace BraveRel.Controls
             TimeSpan TimeDif = TimeBarBottomClock.City.CurrentGMTOffset - TimeBarClock.City.CurrentGMTOffset;
             double fWidth = 0.0;
 
-            // The test uses the Hours component only, so a difference of -0:30 has Hours equal to
-            // 0 and takes the other branch, giving a negative width of -25.
-            if (TimeDif.Hours < 0)
+            if (TimeDif.TotalMinutes < 0)
             {
                 // A negative offset wraps forward by a day so the shift stays within the bar.
                 // Example: a difference of -5:00 gives (1440 - 300) / 1440 * 1200 = 950.
@@ -801,7 +798,7 @@ namespace BraveRel.Controls
 
                 {
                     string sSetText = riseset.Sunset.EventTime.ToString("t", DateTimeFormatInfo.CurrentInfo) + " " +
-                                      riseset.Sunrise.EventTime.ToString("dddd", DateTimeFormatInfo.CurrentInfo);
+                                      riseset.Sunset.EventTime.ToString("dddd", DateTimeFormatInfo.CurrentInfo);
                     strTopSunsetText.Text = sSetText;
 
                     fMSunset = ComputeTimePos(riseset.Sunset.EventTime);

@@ -53,7 +53,7 @@ namespace BraveRel.Controls
             {
                 // Setting CurrentTime here also runs OnDateTimeInvalidated, so the AstroTimes are
                 // rebuilt before the info string.
-                td.CurrentTime = System.DateTime.Now;
+                td.CurrentTime = System.DateTime.UtcNow;
                 td.m_TimeBarTop.TimeBarClock = td.LeftClock;
                 // The top bar only ever shows the left clock; the bottom bar compares left against
                 // right, which may still be null here.
@@ -76,7 +76,7 @@ namespace BraveRel.Controls
             var td = (TimeDifferenceControl)d;
             if( td.RightClock != null)
             {
-                td.CurrentTime = System.DateTime.Now;
+                td.CurrentTime = System.DateTime.UtcNow;
                 td.m_TimeBarTop.TimeBarClock = td.LeftClock;
                 td.m_TimeBarTop.TimeBarBottomClock = null;
 
