@@ -857,7 +857,7 @@ namespace BraveRel {
                 {
                     this.rectDigitalTimeColor.Fill = new SolidColorBrush(((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).DigitalTimeText.ForegroundColor);
                     this.sliderDigitalTimeFontSize.Value = ((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).DigitalTimeText.FontSize;
-                    this.sliderDigitalTimePadding.Value = ((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).DigitalTimeText.Padding.Bottom;
+                    this.sliderDigitalTimePadding.Value = ((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).Padding.Bottom;
                     this.grpDigitalTimeTextAppearance.Visibility = Visibility.Visible;
                 }
                 this.rectDigitalTimeBGColor.Fill = new SolidColorBrush(((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).BackgroundColor);

@@ -30,6 +30,13 @@ namespace BraveRel {
 					// same instance comes back, so it redraws.
 					pCS.clockPreview.ClockSettings = null;
 					pCS.clockPreview.ClockSettings = pCoordSpinner;
+					// The preview counts down once a second while the dialog is open.
+					if (pCS.m_timerPreview == null) {
+						pCS.m_timerPreview = new System.Windows.Threading.DispatcherTimer(TimeSpan.FromSeconds(1),
+							System.Windows.Threading.DispatcherPriority.Normal, delegate { pCS.clockPreview.DateTime = DateTime.UtcNow; }, pCS.Dispatcher);
+						pCS.Closed += delegate { pCS.m_timerPreview.Stop(); };
+					}
+					pCS.clockPreview.DateTime = DateTime.UtcNow;
 					pCS.txtEventTitle.Text = pCS.ClockSettings.CountdownClockSettings.EventDescription;
 					// While a time edit is being pushed back through this callback, the date
 					// control is left alone so its ValueChanged handler does not run from inside
@@ -47,6 +54,7 @@ namespace BraveRel {
 			}
 		}
 		bool m_bTimeChanging = false;
+		System.Windows.Threading.DispatcherTimer m_timerPreview;
 
         bool m_bInitializing = false;
 

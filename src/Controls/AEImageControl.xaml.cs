@@ -129,7 +129,21 @@ namespace BraveRel.Controls {
 
         public static readonly DependencyProperty MediaSettingsProperty =
             DependencyProperty.Register("MediaSettings", typeof(MediaSettings), typeof(AEImageControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(null, OnMediaSettingsChanged));
+
+        /// <summary>
+        /// A single saved picture (file or web address) is shown at once; folders and feeds advance
+        /// through ImagePaths on the DateTime ticks.
+        /// </summary>
+        private static void OnMediaSettingsChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            MediaSettings ms = args.NewValue as MediaSettings;
+            if (ms != null && (ms.MediaLocation == MediaLocation.LocalImage || ms.MediaLocation == MediaLocation.WebImage) &&
+                !String.IsNullOrEmpty(ms.MediaPath))
+            {
+                ((AEImageControl)obj).ImageUri = new Uri(ms.MediaPath);
+            }
+        }
         #endregion MediaSettings Dependency Property
 
         #region Control Width Dependency Property

@@ -498,6 +498,12 @@ namespace BraveRel.Controls
 		private static void OnClockSettingsChanged(DependencyObject obj,
 																 DependencyPropertyChangedEventArgs args)
 		{
+			// The clock of the content shown takes the corner's clock settings.
+			CornerObjectControl coc = obj as CornerObjectControl;
+			if (coc.CornerSettings != null && coc.CornerSettings.ThisCornerContent == CornerObjectSettings.CornerContent.CountdownClock)
+				coc.countdownClockObject.ClockSettings = (ClockSettings)args.NewValue;
+			else
+				coc.clockObject.ClockSettings = (ClockSettings)args.NewValue;
 		}
 
 		//Proper Property Wrapping
@@ -526,7 +532,7 @@ namespace BraveRel.Controls
 			// changes. Clearing WeatherRequested lets a later stale check request again.
 			coc.ClockSettings.WeatherRequested = false;
 			if (coc.CurrentConditions != null &&
-				 coc.CurrentConditions.CurrentCondition != WeatherDocument.CurrentConditionTypes.ccNone)
+				 coc.CurrentConditions.CurrentCondition != WeatherDocument.WeatherCondition.NotSet)
 			{	// Start animations
 				DoubleAnimation doubleAnimation =
 					new DoubleAnimation(0, 1.0, TimeSpan.FromSeconds(1));

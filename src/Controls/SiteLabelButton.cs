@@ -343,7 +343,7 @@ namespace BraveRel.Controls
 
                 if (ccic != null)
                 {
-                    if (slb.CurrentConditions.CurrentCondition != WeatherDocument.SatStatus.Unknown)
+                    if (slb.CurrentConditions.CurrentCondition != WeatherDocument.WeatherCondition.NotSet)
                     {
                         DoubleAnimation da = new DoubleAnimation(0.0, 1.0, TimeSpan.FromSeconds(1.0));
                         ccic.BeginAnimation(OpacityProperty, da);
