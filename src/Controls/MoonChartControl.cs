@@ -141,16 +141,19 @@ namespace BraveRel.Controls
                 string strError                         = "";
                 string strQuarter                       = "quarter";
 
-                // A first quarter more than the tolerance in the past reads as gibbous, more than
-                // the tolerance ahead as crescent, and within it stays "quarter".
-                if (moonData.FirstQuarter < (astroTime.GetJulian() - m_fMoonEventResolution))
+                // Waxing, a first quarter more than the tolerance in the past reads as gibbous and
+                // more than the tolerance ahead as crescent; waning, the last quarter decides the
+                // other way round. Within the tolerance it stays "quarter".
+                bool bWaning = moonData.FullMoon < astroTime.GetJulian();
+                double fQuarter = bWaning ? moonData.LastQuarter : moonData.FirstQuarter;
+                if (fQuarter < (astroTime.GetJulian() - m_fMoonEventResolution))
                 {
-                    strQuarter = "gibbous";
+                    strQuarter = bWaning ? "crescent" : "gibbous";
                 }
 
-                else if (moonData.FirstQuarter > (astroTime.GetJulian() + m_fMoonEventResolution))
+                else if (fQuarter > (astroTime.GetJulian() + m_fMoonEventResolution))
                 {
-                    strQuarter = "crescent";
+                    strQuarter = bWaning ? "gibbous" : "crescent";
                 }
 
                 // Full is tested first so a phase at or near 1 is never reported as waxing or

@@ -49,6 +49,9 @@ namespace BraveRel.Controls
                 return;
             }
 
+            // A valid reading fades the marker back in from wherever a 999 left it.
+            polyTemperature.BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation(1.0, TimeSpan.FromSeconds(.5)));
+
             Trace.WriteLine("Old temp: " + m_nTempDegrees.ToString());
 
             int nNewTemp = nTemp;
