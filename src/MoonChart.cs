@@ -13,11 +13,8 @@ namespace BraveRel
     using System.Windows.Media.Animation;
 
     [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public class MoonChart : Window, IComponentConnector
+    public partial class MoonChart : Window
     {
-        internal MoonChartControl moonControl;
-        private bool _contentLoaded;
-
         public MoonChart()
         {
             this.InitializeComponent();
@@ -30,37 +27,6 @@ namespace BraveRel
                 this.moonControl.FreezeTime = DateTime.UtcNow;
             }
             base.Title = "Current Moon Data for " + this.moonControl.FreezeTime.ToShortDateString();
-        }
-
-        [DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/BraveRel;component/moonchart.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [DebuggerNonUserCode]
-        internal Delegate _CreateDelegate(Type delegateType, string handler)
-        {
-            return Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
-        [DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            int num = connectionId;
-            if (num == 1)
-            {
-                this.moonControl = (MoonChartControl) target;
-            }
-            else
-            {
-                this._contentLoaded = true;
-            }
         }
     }
 }

@@ -25,6 +25,8 @@ namespace BraveRel
 		{
 			this.InitializeComponent();
 			this.sunChart.OnSunChartNewDataPosition += new SunChartControl.SunChartNewDataPosition(SunChartNewDataPosition);
+			this.cmbCities.DisplayMemberPath = "CityKey";
+			this.cmbCities.ItemsSource = App.g_AESpaceTimeData.ClockSettings;
 			this.cmbCities.SelectedIndex = 0;
 			if (this.cmbCities.SelectedItem != null) {
 				this.Title = "Annual Sunrise/Sunset Chart for " + ((ClockSettings)this.cmbCities.SelectedItem).CityKey;
@@ -77,8 +79,9 @@ namespace BraveRel
 
 		private void cmbCities_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
 		{
-			// The title follows the chart control's current city settings and is left unchanged
-			// when they are null.
+			// The chart shows the selected city; the title follows it and is left unchanged when
+			// there is none.
+			this.sunChart.CityClockSettings = (ClockSettings)this.cmbCities.SelectedItem;
 			if (this.sunChart.CityClockSettings != null) {
 				this.Title = "Annual Sunrise/Sunset Chart for " + this.sunChart.CityClockSettings.CityKey;
 			}

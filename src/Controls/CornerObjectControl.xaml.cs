@@ -526,7 +526,7 @@ namespace BraveRel.Controls
 			// changes. Clearing WeatherRequested lets a later stale check request again.
 			coc.ClockSettings.WeatherRequested = false;
 			if (coc.CurrentConditions != null &&
-				 coc.CurrentConditions.CurrentCondition != WeatherDocument.CurrentConditionTypes.ccNone)
+				 coc.CurrentConditions.CurrentCondition != WeatherDocument.WeatherCondition.NotSet)
 			{	// Start animations
 				DoubleAnimation doubleAnimation =
 					new DoubleAnimation(0, 1.0, TimeSpan.FromSeconds(1));

@@ -232,16 +232,12 @@ namespace BraveRel.Controls
 
         public ControlTemplate SiteLabelSymbolTemplate
         {
-            get { return (ControlTemplate)GetValue(SiteLabelTemplateProperty); }
-            set { SetValue(SiteLabelTemplateProperty, value); }
+            get { return (ControlTemplate)GetValue(SiteLabelSymbolTemplateProperty); }
+            set { SetValue(SiteLabelSymbolTemplateProperty, value); }
         }
 
-        /// <summary>
-        /// The registered name "SiteLabelTemplate" differs from the CLR property name, so XAML
-        /// bindings and setters must use the registered name.
-        /// </summary>
-        public static readonly DependencyProperty SiteLabelTemplateProperty =
-            DependencyProperty.Register("SiteLabelTemplate", typeof(ControlTemplate), typeof(SiteLabelButton),
+        public static readonly DependencyProperty SiteLabelSymbolTemplateProperty =
+            DependencyProperty.Register("SiteLabelSymbolTemplate", typeof(ControlTemplate), typeof(SiteLabelButton),
                                         new UIPropertyMetadata(null));
 
 
@@ -343,7 +339,7 @@ namespace BraveRel.Controls
 
                 if (ccic != null)
                 {
-                    if (slb.CurrentConditions.CurrentCondition != WeatherDocument.SatStatus.Unknown)
+                    if (slb.CurrentConditions.CurrentCondition != WeatherDocument.WeatherCondition.NotSet)
                     {
                         DoubleAnimation da = new DoubleAnimation(0.0, 1.0, TimeSpan.FromSeconds(1.0));
                         ccic.BeginAnimation(OpacityProperty, da);
@@ -818,7 +814,9 @@ namespace BraveRel.Controls
 
             SiteLabelStyle ss = (SiteLabelStyle)GetValue(MasterStyleProperty);
 
- 
+                // The template root is arranged first, so the parts placed below keep their
+                // places instead of being placed again by their panel.
+                base.ArrangeOverride(arrangeBounds);
                 Grid gridSymbol = (Grid)Template.FindName("gridSymbol", this);
                 // The symbol grids are placed at IconBounds, whose position comes from outside
                 // code, not from arrangeBounds.
