@@ -136,10 +136,10 @@ namespace BraveRel.Controls
         /// <param name="fDelay">The time in seconds  to delay for the animation to wait before starting</param>
         private void GoToLocation(double fLat, double fLon, double fDelay)
         {
-            // Longitude turns the inner globe group about y, and latitude tilts the whole scene
-            // about x. Both start from the current angle, so a running turn is replaced without a
+            // Longitude turns the inner globe group about y (east brought to the front by turning it
+            // back), and latitude tilts the whole scene about x. Both start from the current angle, so a running turn is replaced without a
             // jump.
-            DoubleAnimation animation = new DoubleAnimation(yAxisGlobeRotation.Angle, fLon, new Duration(TimeSpan.FromSeconds(2.0)));
+            DoubleAnimation animation = new DoubleAnimation(yAxisGlobeRotation.Angle, -fLon, new Duration(TimeSpan.FromSeconds(2.0)));
             if (fDelay > 0)
             {
                 animation.BeginTime = new TimeSpan?(TimeSpan.FromSeconds(fDelay)); //delay it - this gives it time to stop spinning

@@ -553,6 +553,11 @@ namespace BraveRel.Controls
                     // drawn there wrap onto the globe.
                     earthImage.Visual = mapGrid;
                     _trackballDecorator.Visibility = System.Windows.Visibility.Visible;
+                    // The flat grid lines would lie over the globe; the globe spins unless it is
+                    // rendered to a bitmap.
+                    gridLatLonGrid.Children.Clear();
+                    if (!m_bRenderToBitmap)
+                        m_storyboardInit();
 
                     //Force an update to get the text of the city
                     ClockSettings csTemp = this.MoreInformationClock;
@@ -567,6 +572,7 @@ namespace BraveRel.Controls
                     gridCover.Visibility = System.Windows.Visibility.Hidden;
                     rectMap.Opacity = 1;
                     m_siteCanvas.Opacity = 1;
+                    PlotGridLines();
                     Image img = new Image();
                     // No Zoom, Use the entire SpaceTimeManager.g_bmpTS
                     if (m_MapZoom == MapZoom.ZoomGlobe)
@@ -857,11 +863,12 @@ namespace BraveRel.Controls
         }
 
         /// <summary>
-        /// Longitude turns the sphere about Y, and latitude tilts the scene about X.
+        /// Longitude turns the sphere about Y (east brought to the front by turning it back), and
+        /// latitude tilts the scene about X.
         /// </summary>
         private void GoToLocationWithoutAnimation(double fLat, double fLon)
         {
-            yAxisGlobeRotation.Angle = fLon;
+            yAxisGlobeRotation.Angle = -fLon;
             xAxisCameraRotation.Angle = fLat;
         }
 
@@ -871,7 +878,7 @@ namespace BraveRel.Controls
         /// </summary>
         private void GoToLocation(double fLat, double fLon, double fDelay)
         {
-            DoubleAnimation rotAnim1 = new DoubleAnimation(yAxisGlobeRotation.Angle, fLon, (Duration)TimeSpan.FromSeconds(2));
+            DoubleAnimation rotAnim1 = new DoubleAnimation(yAxisGlobeRotation.Angle, -fLon, (Duration)TimeSpan.FromSeconds(2));
             if (fDelay > 0)
                 rotAnim1.BeginTime = TimeSpan.FromSeconds(fDelay);
             rotAnim1.AccelerationRatio = 0.5;
