@@ -438,6 +438,8 @@ namespace BraveRel.Controls
 							this.ClockSettings = null;		// release previous data
 							this.ClockSettings = App.g_AESpaceTimeData.GetClockSettingsByID(
 								this.CornerSettings.ClockSettingsID);
+							// The globe turns to the corner's city.
+							this.globeControl.SelectedClock = this.ClockSettings;
 						}
 						break;
 					case CornerObjectSettings.CornerContent.Moon:

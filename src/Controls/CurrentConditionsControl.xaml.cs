@@ -133,6 +133,13 @@ namespace BraveRel.Controls
                     else
                         ccc.pnlVisibility.Visibility = Visibility.Visible;
 
+                    // The thermometer and wind gauge take numbers; 999 marks a temperature the
+                    // feed did not give, and an unknown direction hides the pointer.
+                    int nValue;
+                    ccc.m_ThermometerControl.Temperature = int.TryParse(wc.CCTemperature, out nValue) ? nValue : 999;
+                    ccc.m_WindGuageControl.WindSpeed = int.TryParse(wc.CCWindSpeed, out nValue) ? nValue : 0;
+                    ccc.m_WindGuageControl.WindDirection = wc.CCWindDirection;
+
                     // Opacity checks skip animations already in the target state, so repeated
                     // updates do not restart a fade; 0.75 seconds matches the fade-out.
                     if (ccc.bdrCover.Opacity == 1.0)

@@ -24,8 +24,8 @@ namespace BraveRel.Controls
 		}
 
 		/// <summary>
-		/// The fetch starts at once; the caller must be an AEClockControl or a SiteLabelButton for
-		/// the result to be delivered anywhere.
+		/// The fetch starts at once; the result is handed to the caller when it is an
+		/// AEClockControl, a SiteLabelButton, a CornerObjectControl or the screensaver window.
 		/// </summary>
 		public WeatherFetcher(object objCaller, ClockSettings cs)
 		{
@@ -43,11 +43,19 @@ namespace BraveRel.Controls
 			// delivered.
 			if (m_nWeatherDocIndex != -1)
 			{
-				// Exact type comparison, so a subclass of either control gets no conditions.
+				// Exact type comparison, so a subclass of these controls gets no conditions.
 				if (m_objCaller.GetType() == typeof(AEClockControl))
 					((AEClockControl)m_objCaller).CurrentConditions = App.g_AESpaceTimeData.WeatherConditions[this.m_nWeatherDocIndex];
 				else if (m_objCaller.GetType() == typeof(SiteLabelButton))
 					((SiteLabelButton)m_objCaller).CurrentConditions = App.g_AESpaceTimeData.WeatherConditions[this.m_nWeatherDocIndex];
+				else if (m_objCaller.GetType() == typeof(CornerObjectControl))
+				{
+					((CornerObjectControl)m_objCaller).CurrentConditions = App.g_AESpaceTimeData.WeatherConditions[this.m_nWeatherDocIndex];
+					((CornerObjectControl)m_objCaller).clockObject.CurrentConditions = App.g_AESpaceTimeData.WeatherConditions[this.m_nWeatherDocIndex];
+				}
+				// The screensaver fetches for every clock; its clock takes the one that is its own.
+				else if (m_objCaller.GetType() == typeof(ScreenSaverWindow) && ((ScreenSaverWindow)m_objCaller).clockControl.ClockSettings == m_cs)
+					((ScreenSaverWindow)m_objCaller).clockControl.CurrentConditions = App.g_AESpaceTimeData.WeatherConditions[this.m_nWeatherDocIndex];
 			}
 		}
 
