@@ -662,7 +662,8 @@ namespace BraveRel.Controls
         /// <summary>
         /// Runs from MeasureOverride, so the pulse, flash and blink storyboards restart on every
         /// layout pass. Text and symbol effects are chosen separately, and each needs both its
-        /// storyboard and stackContent to exist.
+        /// storyboard and stackContent to exist. The storyboards are parts of the template and
+        /// are begun in it, so their target names resolve there.
         /// </summary>
         protected void ActivateLookAtMe()
         {
@@ -681,7 +682,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbTextPulse", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
 
                     if (sls.LAMESymbol == SiteLabelStyle.LookAtMeEffect.Pulse)
@@ -689,7 +690,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbGridPulse", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
 
                     if (sls.LAMEText == SiteLabelStyle.LookAtMeEffect.Flash)
@@ -697,7 +698,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbTextFlash", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
 
                     if (sls.LAMESymbol == SiteLabelStyle.LookAtMeEffect.Flash)
@@ -705,7 +706,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbGridFlash", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
 
                     if (sls.LAMEText == SiteLabelStyle.LookAtMeEffect.Blink)
@@ -713,7 +714,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbTextBlink", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
 
                     if (sls.LAMESymbol == SiteLabelStyle.LookAtMeEffect.Blink)
@@ -721,7 +722,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbGridBlink", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
                 }
 
