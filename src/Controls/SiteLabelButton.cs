@@ -232,16 +232,12 @@ namespace BraveRel.Controls
 
         public ControlTemplate SiteLabelSymbolTemplate
         {
-            get { return (ControlTemplate)GetValue(SiteLabelTemplateProperty); }
-            set { SetValue(SiteLabelTemplateProperty, value); }
+            get { return (ControlTemplate)GetValue(SiteLabelSymbolTemplateProperty); }
+            set { SetValue(SiteLabelSymbolTemplateProperty, value); }
         }
 
-        /// <summary>
-        /// The registered name "SiteLabelTemplate" differs from the CLR property name, so XAML
-        /// bindings and setters must use the registered name.
-        /// </summary>
-        public static readonly DependencyProperty SiteLabelTemplateProperty =
-            DependencyProperty.Register("SiteLabelTemplate", typeof(ControlTemplate), typeof(SiteLabelButton),
+        public static readonly DependencyProperty SiteLabelSymbolTemplateProperty =
+            DependencyProperty.Register("SiteLabelSymbolTemplate", typeof(ControlTemplate), typeof(SiteLabelButton),
                                         new UIPropertyMetadata(null));
 
 
@@ -666,7 +662,8 @@ namespace BraveRel.Controls
         /// <summary>
         /// Runs from MeasureOverride, so the pulse, flash and blink storyboards restart on every
         /// layout pass. Text and symbol effects are chosen separately, and each needs both its
-        /// storyboard and stackContent to exist.
+        /// storyboard and stackContent to exist. The storyboards are parts of the template and
+        /// are begun in it, so their target names resolve there.
         /// </summary>
         protected void ActivateLookAtMe()
         {
@@ -685,7 +682,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbTextPulse", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
 
                     if (sls.LAMESymbol == SiteLabelStyle.LookAtMeEffect.Pulse)
@@ -693,7 +690,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbGridPulse", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
 
                     if (sls.LAMEText == SiteLabelStyle.LookAtMeEffect.Flash)
@@ -701,7 +698,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbTextFlash", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
 
                     if (sls.LAMESymbol == SiteLabelStyle.LookAtMeEffect.Flash)
@@ -709,7 +706,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbGridFlash", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
 
                     if (sls.LAMEText == SiteLabelStyle.LookAtMeEffect.Blink)
@@ -717,7 +714,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbTextBlink", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
 
                     if (sls.LAMESymbol == SiteLabelStyle.LookAtMeEffect.Blink)
@@ -725,7 +722,7 @@ namespace BraveRel.Controls
                         Storyboard sb = (Storyboard)Template.FindName("sbGridBlink", this);
 
                         if (sb != null && sp != null)
-                            sb.Begin(sp);
+                            sb.Begin(this, Template);
                     }
                 }
 
@@ -818,7 +815,9 @@ namespace BraveRel.Controls
 
             SiteLabelStyle ss = (SiteLabelStyle)GetValue(MasterStyleProperty);
 
- 
+                // The template root is arranged first, so the parts placed below keep their
+                // places instead of being placed again by their panel.
+                base.ArrangeOverride(arrangeBounds);
                 Grid gridSymbol = (Grid)Template.FindName("gridSymbol", this);
                 // The symbol grids are placed at IconBounds, whose position comes from outside
                 // code, not from arrangeBounds.
