@@ -21,7 +21,7 @@ namespace BraveRel {
     /// </summary>
     [System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    public class ClockProperties : System.Windows.Window, System.Windows.Markup.IComponentConnector {
+    public partial class ClockProperties : System.Windows.Window, System.Windows.Markup.IComponentConnector {
 
         private System.Windows.Threading.DispatcherTimer m_timerClockTick;
 
@@ -40,124 +40,6 @@ namespace BraveRel {
         private bool m_bSecondUpdateNeeded;
 
         private bool m_bUpdateOnly;
-
-        internal System.Windows.Controls.TextBlock txtMainHeading;
-
-        internal System.Windows.Controls.TextBlock txtDesc;
-
-        internal System.Windows.Controls.ComboBox cmbClockStyle;
-
-        internal System.Windows.Controls.ComboBox cmbClockFaceStyle;
-
-        internal System.Windows.Controls.GroupBox grpPreview;
-
-        internal System.Windows.Controls.TextBlock txtMsg1;
-
-        internal System.Windows.Controls.TextBlock txtMsg;
-
-        internal BraveRel.Controls.AEClockControl clockPreview;
-
-        internal System.Windows.Controls.RadioButton rbAnalog;
-
-        internal System.Windows.Controls.RadioButton rbDigital;
-
-        internal System.Windows.Controls.CheckBox chkApplyToAll;
-
-        internal System.Windows.Controls.Button btnSaveAsDefault;
-
-        internal System.Windows.Controls.GroupBox grpDigitalOptions;
-
-        internal System.Windows.Controls.GroupBox grpDigitalTimeTextAppearance;
-
-        internal System.Windows.Shapes.Rectangle rectDigitalTimeColor;
-
-        internal System.Windows.Shapes.Rectangle rectDigitalTimeBGColor;
-
-        internal System.Windows.Controls.Slider sliderDigitalTimeFontSize;
-
-        internal System.Windows.Controls.Slider sliderDigitalTimePadding;
-
-        internal System.Windows.Controls.GroupBox grpDigitalCityTextAppearance;
-
-        internal System.Windows.Documents.Hyperlink lnkDigitalCityFont;
-
-        internal System.Windows.Shapes.Rectangle rectDigitalCityTextColor;
-
-        internal System.Windows.Controls.TextBlock lblDigitalCityFont;
-
-        internal System.Windows.Controls.Slider sliderDigitalCityFontSize;
-
-        internal System.Windows.Controls.GroupBox grpDigitalDateTextAppearance;
-
-        internal System.Windows.Shapes.Rectangle rectDigitalDateTextColor;
-
-        internal System.Windows.Controls.Slider sliderDigitalDateFontSize;
-
-        internal System.Windows.Controls.GroupBox grpDigitalWeatherTextAppearance;
-
-        internal System.Windows.Shapes.Rectangle rectDigitalWeatherTextColor;
-
-        internal System.Windows.Controls.Slider sliderDigitalWeatherFontSize;
-
-        internal System.Windows.Controls.GroupBox grpDigitalGlowColor;
-
-        internal System.Windows.Shapes.Rectangle rectDigitalGlowColor;
-
-        internal System.Windows.Controls.RadioButton rbDigitalGlowNone;
-
-        internal System.Windows.Controls.RadioButton rbDigitalGlowVaryByMinute;
-
-        internal System.Windows.Controls.RadioButton rbDigitalGlowVaryByHour;
-
-        internal System.Windows.Controls.CheckBox chk24HourTime;
-
-        internal System.Windows.Controls.CheckBox chkSeconds;
-
-        internal System.Windows.Controls.Button btnDigitalImageOptions;
-
-        internal System.Windows.Controls.GroupBox grpAnalogOptions;
-
-        internal System.Windows.Controls.GroupBox grpCityTextAppearance;
-
-        internal System.Windows.Documents.Hyperlink lnkChangeCityFont;
-
-        internal System.Windows.Shapes.Rectangle rectCityTextColor;
-
-        internal System.Windows.Controls.TextBlock lblCityFontSize;
-
-        internal System.Windows.Controls.Slider sliderCityFontSize;
-
-        internal System.Windows.Controls.GroupBox grpDateTimeTextAppearance;
-
-        internal System.Windows.Shapes.Rectangle rectClockTextColor;
-
-        internal System.Windows.Controls.Slider sliderClockFontSize;
-
-        internal System.Windows.Controls.GroupBox grpWeatherAppearance;
-
-        internal System.Windows.Shapes.Rectangle rectWeatherTextColor;
-
-        internal System.Windows.Controls.Slider sliderWeatherFontSize;
-
-        internal System.Windows.Controls.GroupBox grpGlowColor;
-
-        internal System.Windows.Shapes.Rectangle rectGlowColor;
-
-        internal System.Windows.Controls.RadioButton rbNone;
-
-        internal System.Windows.Controls.RadioButton rbVaryByMinute;
-
-        internal System.Windows.Controls.RadioButton rbVaryByHour;
-
-        internal System.Windows.Controls.Button btnAnalogImageOptions;
-
-        internal System.Windows.Controls.Button btnOK;
-
-        internal System.Windows.Controls.Button btnCancel;
-
-        internal System.Windows.Controls.Button btnApply;
-
-        private bool _contentLoaded;
 
         /// <summary>
         /// Gets or sets the ClockSettings of the clock being edited
@@ -364,9 +246,10 @@ namespace BraveRel {
             foreach (ResourceDictionary myResourceDictionary in
                     Application.Current.Resources.MergedDictionaries)
             {
-                foreach (System.Collections.Generic.KeyValuePair<String, Object>
-                            res in myResourceDictionary)
+                foreach (System.Collections.DictionaryEntry
+                            entry in myResourceDictionary)
                 {
+                    System.Collections.Generic.KeyValuePair<String, Object> res = new System.Collections.Generic.KeyValuePair<String, Object>(entry.Key.ToString(), entry.Value);
                     if (res.Value.GetType() == typeof(Style))
                     {
                         Style clockStyle = (Style) res.Value;
@@ -414,9 +297,10 @@ namespace BraveRel {
             foreach (ResourceDictionary myResourceDictionary in 
                     Application.Current.Resources.MergedDictionaries)
             {
-                foreach (System.Collections.Generic.KeyValuePair<String, Object> 
-                            res in myResourceDictionary)
+                foreach (System.Collections.DictionaryEntry
+                            entry in myResourceDictionary)
                 {
+                    System.Collections.Generic.KeyValuePair<String, Object> res = new System.Collections.Generic.KeyValuePair<String, Object>(entry.Key.ToString(), entry.Value);
                     if (res.Value.GetType() == typeof(Style))
                     {
                         Style clockStyle = (Style) res.Value;
@@ -560,8 +444,9 @@ namespace BraveRel {
                 foreach (ResourceDictionary myResourceDictionary in 
                         Application.Current.Resources.MergedDictionaries)
                 {
-                    foreach (System.Collections.Generic.KeyValuePair<String, Object> res in myResourceDictionary)
+                    foreach (System.Collections.DictionaryEntry entry in myResourceDictionary)
                     {
+                        System.Collections.Generic.KeyValuePair<String, Object> res = new System.Collections.Generic.KeyValuePair<String, Object>(entry.Key.ToString(), entry.Value);
                         if (res.Value.GetType() == typeof(Style))
                         {
                             Style faceDecoratorStyle = (Style) res.Value;
@@ -618,8 +503,9 @@ namespace BraveRel {
                 foreach (ResourceDictionary myResourceDictionary in 
                         Application.Current.Resources.MergedDictionaries)
                 {
-                    foreach (System.Collections.Generic.KeyValuePair<String, Object> res in myResourceDictionary)
+                    foreach (System.Collections.DictionaryEntry entry in myResourceDictionary)
                     {
+                        System.Collections.Generic.KeyValuePair<String, Object> res = new System.Collections.Generic.KeyValuePair<String, Object>(entry.Key.ToString(), entry.Value);
                         if (res.Value.GetType() == typeof(Style))
                         {
                             Style faceDecoratorStyle = (Style) res.Value;
@@ -1489,284 +1375,6 @@ namespace BraveRel {
                 this.clockPreview.ClockSettings = cs;
                 DataModified(true);
             }
-        }
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/BraveRel;component/clockproperties.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler) {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId) {
-            case 1:
-            this.txtMainHeading = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 2:
-            this.txtDesc = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 3:
-            this.cmbClockStyle = ((System.Windows.Controls.ComboBox)(target));
-            this.cmbClockStyle.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.OnClockStyleComboChanged);
-            return;
-            case 4:
-            this.cmbClockFaceStyle = ((System.Windows.Controls.ComboBox)(target));
-            this.cmbClockFaceStyle.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.OnClockFaceStyleComboChanged);
-            return;
-            case 5:
-            this.grpPreview = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 6:
-            this.txtMsg1 = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 7:
-            this.txtMsg = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 8:
-            this.clockPreview = ((BraveRel.Controls.AEClockControl)(target));
-            return;
-            case 9:
-            this.rbAnalog = ((System.Windows.Controls.RadioButton)(target));
-            this.rbAnalog.Checked += new System.Windows.RoutedEventHandler(this.rbAnalog_Checked);
-            return;
-            case 10:
-            this.rbDigital = ((System.Windows.Controls.RadioButton)(target));
-            this.rbDigital.Checked += new System.Windows.RoutedEventHandler(this.rbDigital_Checked);
-            return;
-            case 11:
-            this.chkApplyToAll = ((System.Windows.Controls.CheckBox)(target));
-            this.chkApplyToAll.Checked += new System.Windows.RoutedEventHandler(this.chkApplyToAll_Checked);
-            return;
-            case 12:
-            this.btnSaveAsDefault = ((System.Windows.Controls.Button)(target));
-            this.btnSaveAsDefault.Click += new System.Windows.RoutedEventHandler(this.btnSaveAsDefault_Click);
-            return;
-            case 13:
-            this.grpDigitalOptions = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 14:
-            this.grpDigitalTimeTextAppearance = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 15:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeDigitalTimeFont);
-            return;
-            case 16:
-            this.rectDigitalTimeColor = ((System.Windows.Shapes.Rectangle)(target));
-            return;
-            case 17:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeDigitalTimeColor);
-            return;
-            case 18:
-            this.rectDigitalTimeBGColor = ((System.Windows.Shapes.Rectangle)(target));
-            return;
-            case 19:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeDigitalTimeBGColor);
-            return;
-            case 20:
-            this.sliderDigitalTimeFontSize = ((System.Windows.Controls.Slider)(target));
-            this.sliderDigitalTimeFontSize.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(this.OnDigitalTimeFontSizeChanged);
-            return;
-            case 21:
-            this.sliderDigitalTimePadding = ((System.Windows.Controls.Slider)(target));
-            this.sliderDigitalTimePadding.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(this.OnDigitalTimePaddingChanged);
-            return;
-            case 22:
-            this.grpDigitalCityTextAppearance = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 23:
-            this.lnkDigitalCityFont = ((System.Windows.Documents.Hyperlink)(target));
-            this.lnkDigitalCityFont.Click += new System.Windows.RoutedEventHandler(this.OnClickChangeDigitalCityFont);
-            return;
-            case 24:
-            this.rectDigitalCityTextColor = ((System.Windows.Shapes.Rectangle)(target));
-            return;
-            case 25:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeDigitalCityTextColor);
-            return;
-            case 26:
-            this.lblDigitalCityFont = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 27:
-            this.sliderDigitalCityFontSize = ((System.Windows.Controls.Slider)(target));
-            this.sliderDigitalCityFontSize.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(this.OnDigitalCityFontSizeChanged);
-            return;
-            case 28:
-            this.grpDigitalDateTextAppearance = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 29:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeDigitalDateFont);
-            return;
-            case 30:
-            this.rectDigitalDateTextColor = ((System.Windows.Shapes.Rectangle)(target));
-            return;
-            case 31:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeDigitalDateTextColor);
-            return;
-            case 32:
-            this.sliderDigitalDateFontSize = ((System.Windows.Controls.Slider)(target));
-            this.sliderDigitalDateFontSize.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(this.OnDigitalDateFontSizeChanged);
-            return;
-            case 33:
-            this.grpDigitalWeatherTextAppearance = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 34:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeDigitalWeatherFont);
-            return;
-            case 35:
-            this.rectDigitalWeatherTextColor = ((System.Windows.Shapes.Rectangle)(target));
-            return;
-            case 36:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeDigitalWeatherTextColor);
-            return;
-            case 37:
-            this.sliderDigitalWeatherFontSize = ((System.Windows.Controls.Slider)(target));
-            this.sliderDigitalWeatherFontSize.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(this.OnDigitalWeatherFontSizeChanged);
-            return;
-            case 38:
-            this.grpDigitalGlowColor = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 39:
-            this.rectDigitalGlowColor = ((System.Windows.Shapes.Rectangle)(target));
-            return;
-            case 40:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeDigitalGlowColor);
-            return;
-            case 41:
-            this.rbDigitalGlowNone = ((System.Windows.Controls.RadioButton)(target));
-            this.rbDigitalGlowNone.Checked += new System.Windows.RoutedEventHandler(this.rbDigitalGlowVaryColor_Checked);
-            return;
-            case 42:
-            this.rbDigitalGlowVaryByMinute = ((System.Windows.Controls.RadioButton)(target));
-            this.rbDigitalGlowVaryByMinute.Checked += new System.Windows.RoutedEventHandler(this.rbDigitalGlowVaryColor_Checked);
-            return;
-            case 43:
-            this.rbDigitalGlowVaryByHour = ((System.Windows.Controls.RadioButton)(target));
-            this.rbDigitalGlowVaryByHour.Checked += new System.Windows.RoutedEventHandler(this.rbDigitalGlowVaryColor_Checked);
-            return;
-            case 44:
-            this.chk24HourTime = ((System.Windows.Controls.CheckBox)(target));
-            this.chk24HourTime.Checked += new System.Windows.RoutedEventHandler(this.chk24HourTime_Checked);
-            this.chk24HourTime.Unchecked += new System.Windows.RoutedEventHandler(this.chk24HourTime_Checked);
-            return;
-            case 45:
-            this.chkSeconds = ((System.Windows.Controls.CheckBox)(target));
-            this.chkSeconds.Checked += new System.Windows.RoutedEventHandler(this.chkSeconds_Checked);
-            this.chkSeconds.Unchecked += new System.Windows.RoutedEventHandler(this.chkSeconds_Checked);
-            return;
-            case 46:
-            this.btnDigitalImageOptions = ((System.Windows.Controls.Button)(target));
-            this.btnDigitalImageOptions.Click += new System.Windows.RoutedEventHandler(this.OnImageOptionsClick);
-            return;
-            case 47:
-            this.grpAnalogOptions = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 48:
-            this.grpCityTextAppearance = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 49:
-            this.lnkChangeCityFont = ((System.Windows.Documents.Hyperlink)(target));
-            this.lnkChangeCityFont.Click += new System.Windows.RoutedEventHandler(this.OnClickChangeCityFont);
-            return;
-            case 50:
-            this.rectCityTextColor = ((System.Windows.Shapes.Rectangle)(target));
-            return;
-            case 51:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeCityTextColor);
-            return;
-            case 52:
-            this.lblCityFontSize = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 53:
-            this.sliderCityFontSize = ((System.Windows.Controls.Slider)(target));
-            this.sliderCityFontSize.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(this.OnCityFontSizeChanged);
-            return;
-            case 54:
-            this.grpDateTimeTextAppearance = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 55:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeClockFont);
-            return;
-            case 56:
-            this.rectClockTextColor = ((System.Windows.Shapes.Rectangle)(target));
-            return;
-            case 57:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeClockTextColor);
-            return;
-            case 58:
-            this.sliderClockFontSize = ((System.Windows.Controls.Slider)(target));
-            this.sliderClockFontSize.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(this.OnClockFontSizeChanged);
-            return;
-            case 59:
-            this.grpWeatherAppearance = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 60:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeWeatherFont);
-            return;
-            case 61:
-            this.rectWeatherTextColor = ((System.Windows.Shapes.Rectangle)(target));
-            return;
-            case 62:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeWeatherTextColor);
-            return;
-            case 63:
-            this.sliderWeatherFontSize = ((System.Windows.Controls.Slider)(target));
-            this.sliderWeatherFontSize.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(this.OnWeatherFontSizeChanged);
-            return;
-            case 64:
-            this.grpGlowColor = ((System.Windows.Controls.GroupBox)(target));
-            return;
-            case 65:
-            this.rectGlowColor = ((System.Windows.Shapes.Rectangle)(target));
-            return;
-            case 66:
-            ((System.Windows.Documents.Hyperlink)(target)).Click += new System.Windows.RoutedEventHandler(this.OnClickChangeGlowColor);
-            return;
-            case 67:
-            this.rbNone = ((System.Windows.Controls.RadioButton)(target));
-            this.rbNone.Checked += new System.Windows.RoutedEventHandler(this.rbVaryColor_Checked);
-            return;
-            case 68:
-            this.rbVaryByMinute = ((System.Windows.Controls.RadioButton)(target));
-            this.rbVaryByMinute.Checked += new System.Windows.RoutedEventHandler(this.rbVaryColor_Checked);
-            return;
-            case 69:
-            this.rbVaryByHour = ((System.Windows.Controls.RadioButton)(target));
-            this.rbVaryByHour.Checked += new System.Windows.RoutedEventHandler(this.rbVaryColor_Checked);
-            return;
-            case 70:
-            this.btnAnalogImageOptions = ((System.Windows.Controls.Button)(target));
-            this.btnAnalogImageOptions.Click += new System.Windows.RoutedEventHandler(this.OnImageOptionsClick);
-            return;
-            case 71:
-            this.btnOK = ((System.Windows.Controls.Button)(target));
-            this.btnOK.Click += new System.Windows.RoutedEventHandler(this.OnClickOK);
-            return;
-            case 72:
-            this.btnCancel = ((System.Windows.Controls.Button)(target));
-            return;
-            case 73:
-            this.btnApply = ((System.Windows.Controls.Button)(target));
-            this.btnApply.Click += new System.Windows.RoutedEventHandler(this.OnClickApply);
-            return;
-            }
-            this._contentLoaded = true;
         }
 
         public static readonly DependencyProperty ClockSettingsProperty =

@@ -134,28 +134,25 @@ namespace BraveRel
         }
 
         /// <summary>
-        /// Each part is truncated toward zero rather than rounded, and the sign is shown only
-        /// through N/S. Example: -10.5 gives -10, then -30, then 0, which display as 10°30'0" with
-        /// S checked.
+        /// The value is rounded to whole seconds and then split, and the sign is shown only
+        /// through N/S. Example: -10.51 gives -10, then -30, then -36, which display as 10°30'36"
+        /// with S checked.
         /// </summary>
         private void FillDMSLatitude()
         {
-            double fSeconds = 0.0;
-            double fRemainder = 0.0;
             int iLatDeg = 0;
             int iLatMin = 0;
             int iLatSec = 0;
             if (m_fLat == 0) iLatDeg = iLatMin = iLatSec = 0;
             else
             {
-                iLatDeg = (int)m_fLat;
-                fSeconds = (m_fLat - iLatDeg) * 60;
-                iLatMin = (int)fSeconds;
-                fRemainder = (fSeconds - iLatMin) * 60;
-                iLatSec = (int)fRemainder;
+                iLatSec = (int)Math.Round(m_fLat * 3600);
+                iLatDeg = iLatSec / 3600;
+                iLatMin = iLatSec / 60 % 60;
+                iLatSec = iLatSec % 60;
             }
-            // Truncation keeps each part's sign equal to the sign of m_fLat, so Abs only strips
-            // that sign.
+            // Integer division keeps each part's sign equal to the sign of m_fLat, so Abs only
+            // strips that sign.
             iLatDeg = Math.Abs(iLatDeg);
             iLatMin = Math.Abs(iLatMin);
             iLatSec = Math.Abs(iLatSec);
@@ -184,19 +181,16 @@ namespace BraveRel
         /// </summary>
         private void FillDMSLongitude()
         {
-            double fSeconds = 0.0;
-            double fRemainder = 0.0;
             int iLonDeg = 0;
             int iLonMin = 0;
             int iLonSec = 0;
             if (m_fLon == 0) iLonDeg = iLonMin = iLonSec = 0;
             else
             {
-                iLonDeg = (int)m_fLon;
-                fSeconds = (m_fLon - iLonDeg) * 60;
-                iLonMin = (int)fSeconds;
-                fRemainder = (fSeconds - iLonMin) * 60;
-                iLonSec = (int)fRemainder;
+                iLonSec = (int)Math.Round(m_fLon * 3600);
+                iLonDeg = iLonSec / 3600;
+                iLonMin = iLonSec / 60 % 60;
+                iLonSec = iLonSec % 60;
             }
             iLonDeg = Math.Abs(iLonDeg);
             iLonMin = Math.Abs(iLonMin);

@@ -84,7 +84,7 @@ namespace BraveRel.Dialogs
 
             // result contains double spaces and 'AE' where I want them supressed
             result = result.Replace("Accu Weather", "AccuWeather");
-            result = result.Replace("BraveRel", "BraveRel");
+            result = result.Replace("Brave Rel", "BraveRel");
             // "A E " must be replaced before "A E", or the trailing space would be doubled and
             // left for the cleanup below.
             result = result.Replace("A E ", "BraveRel ");

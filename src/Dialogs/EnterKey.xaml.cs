@@ -130,7 +130,7 @@ namespace BraveRel.Dialogs
                         pnlEval.Visibility = Visibility.Collapsed;
                     }
                     
-                    ((AEWindow)Owner).UpdateEvalStatus();
+                    (Owner as AEWindow)?.UpdateEvalStatus();
                 }
                 else {
                     ProcessSubProducts();
@@ -154,7 +154,7 @@ namespace BraveRel.Dialogs
                 AddProductListing(strPackName, false);
             }
 
-            WeatherFeatures objAccu = new WeatherFeatures();
+            WeatherFeatures objAccu = new WeatherFeatures(txtKey.Text);
             if (objAccu.Status == "OK") {
                 AddProductListing("AccuWeather Data", false);
             }
@@ -171,7 +171,7 @@ namespace BraveRel.Dialogs
                 pnlActivate.Visibility = Visibility.Visible;
                 pnlEval.Visibility = Visibility.Collapsed;
 
-                ((AEWindow)Owner).UpdateEvalStatus();
+                (Owner as AEWindow)?.UpdateEvalStatus();
             }
         }
 
@@ -202,7 +202,7 @@ namespace BraveRel.Dialogs
             // Undoes the split for names where internal capitals belong, for example "Accu
             // Weather" back to "AccuWeather". "A E " becomes "BraveRel ".
             strProduct = strProduct.Replace("Accu Weather", "AccuWeather");
-            strProduct = strProduct.Replace("BraveRel", "BraveRel");
+            strProduct = strProduct.Replace("Brave Rel", "BraveRel");
             strProduct = strProduct.Replace("A E ", "BraveRel ");
             // Collapses double spaces left by splitting names that already contained spaces. Only
             // one pass is made.

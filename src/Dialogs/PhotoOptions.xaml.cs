@@ -327,8 +327,9 @@ namespace BraveRel.Dialogs
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // restore the initial values
-            this.MediaSettings = new MediaSettings(m_initialSettings);
+            // restore the initial values in the settings object the caller handed in
+            MediaSettings.MediaLocation = m_initialSettings.MediaLocation;
+            MediaSettings.MediaPath = m_initialSettings.MediaPath;
             DialogResult = false;
         }
     }

@@ -291,10 +291,7 @@ namespace BraveRel.Dialogs
 
 			// Years
 			int totalYears						= (int)((totalDays - leapDayCount) / 365);
-			// When the end is at or before the start, the years box keeps its previous text while
-			// every other box is overwritten.
-			if(totalDays > 0)
-				txtYears.Text					= totalYears.ToString();
+			txtYears.Text						= totalYears.ToString();
 
 			// Calculate the total years (assuming normal years (below), plus leap years
 			double numberOfDaysInAverageYear	= (((totalYears+1) * 365.0) + leapDayCount) / (totalYears+1);

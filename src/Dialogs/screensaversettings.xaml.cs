@@ -223,10 +223,6 @@ namespace BraveRel.Dialogs
                 chkShowMapCorners.IsEnabled = true;
                 chkShowRotatingClock.IsEnabled = true;
 
-                chkShowRotatingClock.IsChecked = m_sss.RotatingCornerClock;
-                chkShowMapCorners.IsChecked = m_sss.ShowMapCornerObjects;
-                chkShowCitiesOnMap.IsChecked = m_sss.ShowCitiesOnMap;
-
 
             }
             else if (m_sss.ScreenSaverContent == ScreenSaverContent.Clock)
@@ -239,6 +235,9 @@ namespace BraveRel.Dialogs
                 rbDisplayCountdownClock.IsChecked = true;
                 cmbCountdowns.IsEnabled = true;
             }
+            chkShowRotatingClock.IsChecked = m_sss.RotatingCornerClock;
+            chkShowMapCorners.IsChecked = m_sss.ShowMapCornerObjects;
+            chkShowCitiesOnMap.IsChecked = m_sss.ShowCitiesOnMap;
 
             if (m_sss.MapContentProjection == MapContentProjection.AESetting)
             {

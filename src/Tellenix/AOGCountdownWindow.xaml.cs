@@ -14,6 +14,7 @@ namespace BraveRel.Tellenix
         public AOGCountdownWindow()
         {
             InitializeComponent();
+            UpdateCountdownPanel();
         }
         public void SetTheTime(DateTime dt)
         {
@@ -40,7 +41,7 @@ namespace BraveRel.Tellenix
             // The panel is rebuilt from scratch, so calling this twice never duplicates entries.
             this.m_panelCountdownList.Children.Clear();
             ArrayList clocks = new ArrayList();
-            foreach (ClockSettings cs in App.g_AESpaceTimeData.ClockSettings)
+            foreach (ClockSettings cs in App.g_AESpaceTimeData.CountdownSettings)
             {
                 // Only clocks with countdown settings get a countdown control.
                 if (cs.CountdownClockSettings != null)

@@ -14,28 +14,8 @@ namespace BraveRel.Tellenix
     using System.Windows.Shapes;
 
     [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public class TellenixSettings : Window, IComponentConnector
+    public partial class TellenixSettings : Window, IComponentConnector
     {
-        internal TextBox txtStaticFile;
-        internal Button btnStaticFile;
-        internal TextBox txtPolledFile;
-        internal Button btnPolledFile;
-        internal TextBox txtPollingInterval;
-        internal TextBox txtNumberOfRetires;
-        internal RadioButton chkDisplayCountdownWindow;
-        internal RadioButton chkDisplayCountdownPanel;
-        internal CheckBox chkFixheight;
-        internal TextBox txtPanelHeight;
-        internal TextBox txtAirportDataPath;
-        internal Button btnAirportDataPathBrowse;
-        internal TextBox txtConnectorWidth;
-        internal System.Windows.Shapes.Rectangle rectConnectorColor;
-        internal Button btnConnectorColor;
-        internal Button btnManageCategories;
-        internal Button btnCornerClockStyle;
-        internal Button btnOK;
-        internal Button btnCancel;
-        private bool _contentLoaded;
         private double m_fMapWidth = 500.0;
         private System.Windows.Media.Color m_clrLineConnectorColor = System.Windows.Media.Color.FromArgb(0x80, 0xff, 0xff, 0xff);
 
@@ -67,17 +47,6 @@ namespace BraveRel.Tellenix
             {
                 this.m_clrLineConnectorColor = dialog.SelectedColor;
                 this.rectConnectorColor.Fill = new SolidColorBrush(this.m_clrLineConnectorColor);
-            }
-        }
-
-        [DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/BraveRel;component/tellenix/tellenixsettings.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
             }
         }
 
@@ -129,97 +98,6 @@ namespace BraveRel.Tellenix
         private void OnClickOK(object sender, RoutedEventArgs args)
         {
             base.DialogResult = true;
-        }
-
-        [DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.txtStaticFile = (TextBox) target;
-                    return;
-
-                case 2:
-                    this.btnStaticFile = (Button) target;
-                    this.btnStaticFile.Click += new RoutedEventHandler(this.OnClickBrowseStaticFile);
-                    return;
-
-                case 3:
-                    this.txtPolledFile = (TextBox) target;
-                    return;
-
-                case 4:
-                    this.btnPolledFile = (Button) target;
-                    this.btnPolledFile.Click += new RoutedEventHandler(this.OnClickBrowsePolledFile);
-                    return;
-
-                case 5:
-                    this.txtPollingInterval = (TextBox) target;
-                    return;
-
-                case 6:
-                    this.txtNumberOfRetires = (TextBox) target;
-                    return;
-
-                case 7:
-                    this.chkDisplayCountdownWindow = (RadioButton) target;
-                    return;
-
-                case 8:
-                    this.chkDisplayCountdownPanel = (RadioButton) target;
-                    return;
-
-                case 9:
-                    this.chkFixheight = (CheckBox) target;
-                    return;
-
-                case 10:
-                    this.txtPanelHeight = (TextBox) target;
-                    return;
-
-                case 11:
-                    this.txtAirportDataPath = (TextBox) target;
-                    return;
-
-                case 12:
-                    this.btnAirportDataPathBrowse = (Button) target;
-                    this.btnAirportDataPathBrowse.Click += new RoutedEventHandler(this.btnAirportDataPathBrowse_Click);
-                    return;
-
-                case 13:
-                    this.txtConnectorWidth = (TextBox) target;
-                    return;
-
-                case 14:
-                    this.rectConnectorColor = (System.Windows.Shapes.Rectangle) target;
-                    return;
-
-                case 15:
-                    this.btnConnectorColor = (Button) target;
-                    this.btnConnectorColor.Click += new RoutedEventHandler(this.btnConnectorColor_Click);
-                    return;
-
-                case 0x10:
-                    this.btnManageCategories = (Button) target;
-                    this.btnManageCategories.Click += new RoutedEventHandler(this.OnClickManageCategories);
-                    return;
-
-                case 0x11:
-                    this.btnCornerClockStyle = (Button) target;
-                    this.btnCornerClockStyle.Click += new RoutedEventHandler(this.OnClickCornerClockStyle);
-                    return;
-
-                case 0x12:
-                    this.btnOK = (Button) target;
-                    this.btnOK.Click += new RoutedEventHandler(this.OnClickOK);
-                    return;
-
-                case 0x13:
-                    this.btnCancel = (Button) target;
-                    return;
-            }
-            this._contentLoaded = true;
         }
 
         public double MapWidth

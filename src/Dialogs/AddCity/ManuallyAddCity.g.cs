@@ -129,6 +129,7 @@ namespace BraveRel.Dialogs.AddCity {
                 this.cmbTimezones.ItemsSource = new BraveRel.SpaceTime.TimeZones(this.m_state);
                 this.cmbTimezones.DisplayMemberPath = "ZoneName";
                 if (this.cmbTimezones.Items.Count == 1) {
+                    this.cmbTimezones.SelectedIndex = 0;
                     this.cmbTimezones.IsEnabled = false;
                     this.lblSelectTZ.Opacity = 0d;
                 } else {
@@ -210,7 +211,7 @@ namespace BraveRel.Dialogs.AddCity {
         }
 
         private void OnClickChangeTheCoordinates(object sender, System.Windows.RoutedEventArgs e) {
-            BraveRel.Dialogs.AddCity.Geocoordinates geocoordinates = new BraveRel.Dialogs.AddCity.Geocoordinates();
+            BraveRel.Geocoordinates geocoordinates = new BraveRel.Geocoordinates();
             geocoordinates.Latitude = this.m_fLat;
             geocoordinates.Longitude = this.m_fLon;
             geocoordinates.Owner = ((System.Windows.Window)(((System.Windows.Navigation.NavigationWindow)(this.Parent))));
@@ -236,7 +237,7 @@ namespace BraveRel.Dialogs.AddCity {
         private void OnCountrySelectionChanged(object sender, System.Windows.RoutedEventArgs args) {
             if ((this.cmbCountries.SelectedIndex > -1)) {
                 this.lblSelectCountry.Opacity = 0;
-                if ((this.m_bCountryLocked != true)) {
+                {
                     this.m_country = (this.cmbCountries.SelectedItem as BraveRel.SpaceTime.Country);
                     if (this.m_country.HasStates) {
                         this.cmbStates.ItemsSource = new BraveRel.SpaceTime.States(this.m_country);
@@ -373,7 +374,7 @@ namespace BraveRel.Dialogs.AddCity {
         }
 
         private void lnkSelectWeatherLocation_Click(object sender, System.Windows.RoutedEventArgs e) {
-            BraveRel.Dialogs.AddCity.SelectWeatherLocation selectWeatherLocation = new BraveRel.Dialogs.AddCity.SelectWeatherLocation(this.SelectedCountry.CountryCode);
+            BraveRel.SelectWeatherLocation selectWeatherLocation = new BraveRel.SelectWeatherLocation(this.SelectedCountry.CountryCode);
             selectWeatherLocation.ManuallySelect = true;
             selectWeatherLocation.Owner = ((System.Windows.Window)(this.Parent));
             System.Nullable<bool> dialogResult = selectWeatherLocation.ShowDialog();
