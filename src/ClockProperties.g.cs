@@ -171,6 +171,7 @@ namespace BraveRel {
             m_mediaSettingsInitial = new BraveRel.Controls.MediaSettings(clockInitial.ClockSettings.MediaSettings);
             BraveRel.Controls.ClockSettings cs = new BraveRel.Controls.ClockSettings();
             cs.CopySettings(m_clockInitial.ClockSettings);
+            clockPreview.ClockSettings = cs;
             this.ClockSettings = cs;
             btnAnalogImageOptions.Visibility = Visibility.Collapsed;
             btnDigitalImageOptions.Visibility = Visibility.Collapsed;
@@ -743,7 +744,7 @@ namespace BraveRel {
                 {
                     this.rectDigitalTimeColor.Fill = new SolidColorBrush(((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).DigitalTimeText.ForegroundColor);
                     this.sliderDigitalTimeFontSize.Value = ((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).DigitalTimeText.FontSize;
-                    this.sliderDigitalTimePadding.Value = ((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).DigitalTimeText.Padding.Bottom;
+                    this.sliderDigitalTimePadding.Value = ((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).Padding.Bottom;
                     this.grpDigitalTimeTextAppearance.Visibility = Visibility.Visible;
                 }
                 this.rectDigitalTimeBGColor.Fill = new SolidColorBrush(((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).BackgroundColor);

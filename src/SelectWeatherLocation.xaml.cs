@@ -51,12 +51,10 @@ namespace BraveRel
             set
             {
                 m_bManuallySelect = value;
+                if (m_bManuallySelect && m_strCountryCode != "US")
+                    lblDescription.Text = "Please select the nearest AccuWeather® forecast location from the list below.";
             }
         }
-        /// <summary>
-        /// ManuallySelect is read inside this constructor, before any caller can set it. The
-        /// alternate list wording therefore shows only if the field's initial value is changed.
-        /// </summary>
         public SelectWeatherLocation(string strCountryCode)
         {
             InitializeComponent();
@@ -79,11 +77,6 @@ namespace BraveRel
                 // The dialog is shrunk because the list stays collapsed for US input.
                 this.Height = 250;
                 pnlUSLocation.Visibility = Visibility.Visible;
-            }
-            else
-            {
-                if (m_bManuallySelect)
-                    lblDescription.Text = "Please select the nearest AccuWeather® forecast location from the list below.";
             }
         }
         private void BuildGrid(string strSortKey, bool bReverse)

@@ -207,6 +207,9 @@ namespace BraveRel.Dialogs
             // IsChecked is only null for a three-state CheckBox, which this one is not, so the
             // cast does not fail.
             MediaSettings.IncludeSubfolders = (bool)chkIncludeSubfolders.IsChecked;
+            // Web and feed locations have no Browse button; their URL is the text typed in.
+            if (rbSingleImageWeb.IsChecked == true || rbDataFeed.IsChecked == true)
+                MediaSettings.MediaPath = txtImagePath.Text;
 
             DialogResult = true;
         }
