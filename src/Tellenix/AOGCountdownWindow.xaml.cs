@@ -14,7 +14,6 @@ namespace BraveRel.Tellenix
         public AOGCountdownWindow()
         {
             InitializeComponent();
-            UpdateCountdownPanel();
         }
         public void SetTheTime(DateTime dt)
         {
