@@ -207,6 +207,9 @@ namespace BraveRel.Dialogs
             // IsChecked is only null for a three-state CheckBox, which this one is not, so the
             // cast does not fail.
             MediaSettings.IncludeSubfolders = (bool)chkIncludeSubfolders.IsChecked;
+            // Web and feed locations have no Browse button; their URL is the text typed in.
+            if (rbSingleImageWeb.IsChecked == true || rbDataFeed.IsChecked == true)
+                MediaSettings.MediaPath = txtImagePath.Text;
 
             DialogResult = true;
         }
@@ -327,8 +330,9 @@ namespace BraveRel.Dialogs
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // restore the initial values
-            this.MediaSettings = new MediaSettings(m_initialSettings);
+            // restore the initial values in the settings object the caller handed in
+            MediaSettings.MediaLocation = m_initialSettings.MediaLocation;
+            MediaSettings.MediaPath = m_initialSettings.MediaPath;
             DialogResult = false;
         }
     }
