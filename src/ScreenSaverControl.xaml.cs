@@ -271,7 +271,7 @@ namespace BraveRel
 			// rely on it, while the random jump uses the MapAspectRatio setting instead.
 			mapControl.MapAspectRatio = 2.0;
 
-			if (App.g_AESpaceTimeData.ScreenSaverSettings.MapContentProjection == MapContentProjection.Current)
+			if (App.g_AESpaceTimeData.ScreenSaverSettings.MapContentProjection == MapContentProjection.AESetting)
 			{
 				// get last saved MapProjection
 				mapControl.MapProjectionProperty = (MapControl.MapProjection)Enum.Parse(typeof(MapControl.MapProjection), Properties.Settings.Default.MapProjection);
@@ -314,7 +314,7 @@ namespace BraveRel
 			}
 
 			if (App.g_AESpaceTimeData.ScreenSaverSettings.MapContentProjection == MapContentProjection.Globe && 
-				App.g_AESpaceTimeData.ScreenSaverSettings.GlobeDisplayOption == GlobeDisplayOption.ClockVideoCompanion)
+				App.g_AESpaceTimeData.ScreenSaverSettings.GlobeDisplayOption == GlobeDisplayOption.UseMoreInfo)
 			{
 				mapControl.MoreInformationClock = App.g_AESpaceTimeData.GetClockSettingsByID(Properties.Settings.Default.MoreInformationClockSettingsID);
 			}
