@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using BraveRel.ProjectionEngine;
 using BraveRel.SpaceTime;
 using Xunit;
 
@@ -8,10 +9,35 @@ namespace BraveRel.Tests
     public class AstronomyTests
     {
         [Fact]
+        public void MoonPositionAndDistanceForAKnownDate()
+        {
+            // Meeus, Astronomical Algorithms, example 47.a: 1992 April 12, 0h TD.
+            PlanetaryUtil.TSVECTOR s = new PlanetaryUtil.TSVECTOR();
+            new Moon().MoonPos((2448724.5 - 2451545.0) / 36525.0, ref s);
+            Assert.Equal(133.162655, s.l * ProjUtil.RAD_TO_DEG, 2);
+            Assert.Equal(-3.229126, s.b * ProjUtil.RAD_TO_DEG, 2);
+            Assert.Equal(368409.7, s.r, 0);
+        }
+
+        [Fact]
         public void DistanceBetweenTwoCitiesInKilometres()
         {
             // London to Paris, great circle.
             Assert.Equal(343.5, PlanetaryUtil.CalculateDistance(51.5074, -0.1278, 48.8566, 2.3522), 0);
+        }
+
+        [Fact]
+        public void NextEquinoxesAndSolstices()
+        {
+            DateTime dtNow = DateTime.UtcNow;
+            DateTime[] adt = { SeasonsTable.GetNextSpring(), SeasonsTable.GetNextSummer(), SeasonsTable.GetNextAutumn(), SeasonsTable.GetNextWinter() };
+            int[] anMonth = { 3, 6, 9, 12 };
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.InRange(adt[i], dtNow, dtNow.AddDays(366));
+                Assert.Equal(anMonth[i], adt[i].Month);
+                Assert.InRange(adt[i].Day, 19, 23);
+            }
         }
 
         [Fact]
