@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Xml.Linq;
 using BraveRel.ProjectionEngine;
 using BraveRel.SpaceTime;
@@ -17,6 +18,23 @@ namespace BraveRel.Tests
             Assert.Equal(133.162655, s.l * ProjUtil.RAD_TO_DEG, 2);
             Assert.Equal(-3.229126, s.b * ProjUtil.RAD_TO_DEG, 2);
             Assert.Equal(368409.7, s.r, 0);
+        }
+
+        [Theory]
+        [InlineData("robin")]
+        [InlineData("aitoff")]
+        public void MapPointGivesItsLongitudeAndLatitude(string strProj)
+        {
+            // 90°E 45°N on the unit sphere, from Robinson's table and the Aitoff formula.
+            double fAitoff = (Math.PI / 3) / Math.Sin(Math.PI / 3);
+            Point xy = strProj == "robin" ? new Point(0.8487 * 0.8962 * Math.PI / 2, 1.3523 * 0.5571)
+                                          : new Point(fAitoff, Math.Sqrt(0.5) * fAitoff);
+            Project proj = new Project("+proj=" + strProj + " +lon_0=0");
+            Point lp = new Point();
+            proj.ProjectInverse(new Point(xy.X * 6378137, xy.Y * 6378137), ref lp);
+            Assert.False(proj.ErrorCondition);
+            Assert.Equal(90.0, lp.X * ProjUtil.RAD_TO_DEG, 3);
+            Assert.Equal(45.0, lp.Y * ProjUtil.RAD_TO_DEG, 3);
         }
 
         [Fact]
