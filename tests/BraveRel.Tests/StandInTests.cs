@@ -1,7 +1,7 @@
 using System.IO;
 using System.Net;
 using System.ServiceModel;
-using System.Xml;
+using BraveRel.Controls;
 using BraveRel.EvriVio;
 using BraveRel.SpaceTime;
 using Xunit;
@@ -10,15 +10,17 @@ namespace BraveRel.Tests
 {
     public class StandInTests
     {
-        // The feed's reply as WeatherDocument loads it (namespace stripped, paths from the root).
-        static XmlElement Weather(StandIn weather, string strLocation)
+        // The feed's reply read by the program's WeatherDocument (its constructor's own download
+        // reads SpaceTimeManager, which does not load under Mono; the rest is its loading).
+        static WeatherDocument Weather(StandIn weather, string strLocation)
         {
             using (WebClient client = new WebClient())
             {
                 string strXml = client.DownloadString(weather.BaseUrl + "widget/braverel/weather-data.asp?location=" + strLocation);
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(strXml.Replace(" xmlns=\"http://www.accuweather.com\"", ""));
-                return doc.DocumentElement;
+                WeatherDocument wd = new WeatherDocument();
+                wd.XmlResolver = null;
+                wd.LoadXml(strXml.Replace(" xmlns=\"http://www.accuweather.com\"", ""));
+                return wd;
             }
         }
 
@@ -27,20 +29,20 @@ namespace BraveRel.Tests
         {
             using (StandIn weather = new StandIn("weather_service.py"))
             {
-                XmlElement paris = Weather(weather, "Eur|FR|IDF|Paris&metric=1");
-                XmlElement seattle = Weather(weather, "98101");
+                WeatherDocument paris = Weather(weather, "Eur|FR|IDF|Paris&metric=1");
+                WeatherDocument seattle = Weather(weather, "Seattle, WA");
 
-                Assert.Equal("Paris", paris.SelectSingleNode("local/city").InnerText);
-                Assert.Equal("Seattle", seattle.SelectSingleNode("local/city").InnerText);
-                Assert.Equal("C", paris.SelectSingleNode("units/temp").InnerText);
-                Assert.Equal("F", seattle.SelectSingleNode("units/temp").InnerText);
-                Assert.NotEqual(paris.SelectSingleNode("local/time").InnerText, seattle.SelectSingleNode("local/time").InnerText);
-                foreach (XmlElement doc in new[] { paris, seattle })
+                Assert.Equal("Paris", paris.City);
+                Assert.Equal("Seattle", seattle.City);
+                Assert.Equal("C", paris.UnitsTemp);
+                Assert.Equal("F", seattle.UnitsTemp);
+                Assert.NotEqual(paris.Time, seattle.Time);
+                foreach (WeatherDocument wd in new[] { paris, seattle })
                 {
-                    int.Parse(doc.SelectSingleNode("currentconditions/temperature").InnerText);
-                    Assert.InRange(int.Parse(doc.SelectSingleNode("currentconditions/weathericon").InnerText), 1, 44);
-                    Assert.NotNull(doc.SelectSingleNode("currentconditions/winds/@dir"));
-                    Assert.NotNull(doc.SelectSingleNode("forecast/day[@number='7']/nighttime/lowtemperature"));
+                    int.Parse(wd.CCTemperature);
+                    Assert.NotEqual(WeatherDocument.WeatherCondition.NotSet, wd.CurrentCondition);
+                    Assert.NotEqual("", wd.CCWindDirection);
+                    Assert.True(int.Parse(wd.GetLowNightTemp(7)) < int.Parse(wd.GetHighDayTemp(7)));
                 }
 
                 WebException ex = Assert.Throws<WebException>(() => Weather(weather, "Nowhere|XX|00|Atlantis"));
