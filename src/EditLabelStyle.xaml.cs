@@ -324,8 +324,7 @@ namespace BraveRel
             dlg.SelectedFontStretch = labelStyle.SubLabelStyle.FontStretch;
             dlg.SelectedFontStyle = labelStyle.SubLabelStyle.FontStyle;
             dlg.SelectedFontWeight = labelStyle.SubLabelStyle.FontWeight;
-            // Decorations are read from and written to the main style, not SubLabelStyle.
-            dlg.SelectedTextDecorations = labelStyle.TextDecorations;
+            dlg.SelectedTextDecorations = labelStyle.SubLabelStyle.TextDecorations;
             if (dlg.ShowDialog().Value == true)
             {
                 labelStyle.SubLabelStyle.FontFamily = FontFamilyListItem.GetDisplayName(dlg.SelectedFontFamily);
@@ -333,7 +332,7 @@ namespace BraveRel
                 labelStyle.SubLabelStyle.FontStretch = dlg.SelectedFontStretch;
                 labelStyle.SubLabelStyle.FontStyle = dlg.SelectedFontStyle;
                 labelStyle.SubLabelStyle.FontWeight = dlg.SelectedFontWeight;
-                labelStyle.TextDecorations = dlg.SelectedTextDecorations;
+                labelStyle.SubLabelStyle.TextDecorations = dlg.SelectedTextDecorations;
 
                 siteLabelPreview.MasterStyle = null;
                 siteLabelPreview.MasterStyle = labelStyle;

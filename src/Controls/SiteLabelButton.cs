@@ -622,6 +622,7 @@ namespace BraveRel.Controls
                 m_tbSubText.FontStyle = ss.SubLabelStyle.FontStyle;
                 m_tbSubText.FontWeight = ss.SubLabelStyle.FontWeight;
                 m_tbSubText.Foreground = ss.SubLabelStyle.Foreground;
+                m_tbSubText.TextDecorations = ss.SubLabelStyle.TextDecorations;
                 m_tbSubText.Text = strSubText;
 
                 sp.Children.Add(m_tbSubText);

@@ -18,6 +18,7 @@ namespace BraveRel.Controls
         private FontStyle m_fontStyle = FontStyles.Normal;
         private FontWeight m_fontWeight = FontWeights.Normal;
         private Color m_colorForeground = Colors.White;
+        private TextDecorationCollection m_textDecorations = new TextDecorationCollection();
 
         public string FontFamily
         {
@@ -93,6 +94,33 @@ namespace BraveRel.Controls
             set { m_colorForeground = (Color)ColorConverter.ConvertFromString(value); }
         }
 
+        [XmlIgnore]
+        public TextDecorationCollection TextDecorations
+        {
+            get { return m_textDecorations; }
+            set { m_textDecorations = value; }
+        }
+
+        /// <summary>
+        /// The decorations by location, e.g. "Underline, Strikethrough"; empty for none.
+        /// </summary>
+        [XmlElement("TextDecorations")]
+        public string TextDecorationNames
+        {
+            get
+            {
+                string str = "";
+                foreach (TextDecoration td in m_textDecorations)
+                    str += (str.Length > 0 ? ", " : "") + td.Location.ToString();
+                return str;
+            }
+            set
+            {
+                m_textDecorations = (value == null || value.Length == 0) ? new TextDecorationCollection() :
+                    (TextDecorationCollection)new TextDecorationCollectionConverter().ConvertFromInvariantString(value);
+            }
+        }
+
         internal SiteLabelTextStyle CloneText()
         {
             return (SiteLabelTextStyle)MemberwiseClone();
@@ -124,7 +152,6 @@ namespace BraveRel.Controls
         private double m_fSymbolCenter = 9.5;
         private double m_fTextOffset = 9.0;
         private double m_fZoomFactor = 1.0;
-        private TextDecorationCollection m_textDecorations = new TextDecorationCollection();
         private Color m_colorSymbolFill = Color.FromRgb(255, 119, 136);
         private Color m_colorSymbolStroke = Color.FromRgb(0, 0, 0);
         private Color m_colorSymbolGlow = Color.FromRgb(45, 210, 253);
@@ -192,13 +219,6 @@ namespace BraveRel.Controls
         }
 
         [XmlIgnore]
-        public TextDecorationCollection TextDecorations
-        {
-            get { return m_textDecorations; }
-            set { m_textDecorations = value; }
-        }
-
-        [XmlIgnore]
         public Color SymbolFillColor
         {
             get { return m_colorSymbolFill; }
@@ -262,26 +282,6 @@ namespace BraveRel.Controls
         {
             get { return m_subLabelStyle; }
             set { m_subLabelStyle = value; }
-        }
-
-        /// <summary>
-        /// The decorations by location, e.g. "Underline, Strikethrough"; empty for none.
-        /// </summary>
-        [XmlElement("TextDecorations")]
-        public string TextDecorationNames
-        {
-            get
-            {
-                string str = "";
-                foreach (TextDecoration td in m_textDecorations)
-                    str += (str.Length > 0 ? ", " : "") + td.Location.ToString();
-                return str;
-            }
-            set
-            {
-                m_textDecorations = (value == null || value.Length == 0) ? new TextDecorationCollection() :
-                    (TextDecorationCollection)new TextDecorationCollectionConverter().ConvertFromInvariantString(value);
-            }
         }
 
         [XmlElement("SymbolFillColor")]
