@@ -123,7 +123,9 @@ namespace BraveRel.Controls
 
         internal SiteLabelTextStyle CloneText()
         {
-            return (SiteLabelTextStyle)MemberwiseClone();
+            SiteLabelTextStyle sts = (SiteLabelTextStyle)MemberwiseClone();
+            sts.m_textDecorations = m_textDecorations.Clone();
+            return sts;
         }
     }
 
@@ -317,7 +319,7 @@ namespace BraveRel.Controls
         {
             SiteLabelStyle sls = (SiteLabelStyle)MemberwiseClone();
             sls.m_subLabelStyle = m_subLabelStyle.CloneText();
-            sls.m_textDecorations = m_textDecorations.Clone();
+            sls.TextDecorations = TextDecorations.Clone();
             return sls;
         }
     }
