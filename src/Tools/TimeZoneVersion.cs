@@ -45,6 +45,10 @@ namespace BraveRel.Tools
         /// </summary>
         public TimeZoneVersion(string strData)
         {
+            // A key that does not validate must not replace the stored one: that would start a
+            // new trial.
+            if (ValidateLicense(strData) == TimeCalcType.Invalid)
+                return;
             SaveLicenseRegistrySetting(strData);
 
             if (ValidateLicenseRegistrySettings() == TimeCalcType.Perm)
