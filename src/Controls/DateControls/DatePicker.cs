@@ -167,7 +167,8 @@ namespace BraveRel.Controls.DateControls
         private void OnCalendarDateSelectionChanged(object sender, DateSelectionChangedEventArgs e)
         {
             e.Handled = true;
-            if (IsDropDownOpen && e.AddedDates.Count > 0)
+            // The calendar is set to the value when it opens; only a different day is a pick.
+            if (IsDropDownOpen && e.AddedDates.Count > 0 && (!Value.HasValue || Value.Value.Date != e.AddedDates[0].Date))
             {
                 DateTime dtDay = e.AddedDates[0];
                 Value = Value.HasValue ? dtDay.Date + Value.Value.TimeOfDay : dtDay.Date;
