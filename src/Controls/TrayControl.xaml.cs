@@ -612,7 +612,7 @@ namespace BraveRel.Controls
 
         private void OnClickTimeCalculator(object sender, RoutedEventArgs e)
         {
-            new Dialogs.TimeCalculator() { Owner = Window.GetWindow(this) }.Show();
+            new Dialogs.TimeCalculator() { Owner = Window.GetWindow(this) }.ShowDialog();
         }
 
         #endregion
