@@ -155,7 +155,7 @@ namespace BraveRel
 				// Days truncates toward zero, so less than one full day remaining already counts
 				// as expired.
 				TimeSpan pDiff = TimeZoneVersion.g_dtEvalExpires - System.DateTime.Now;
-				if (pDiff.Days <= 0)
+				if (pDlg.DialogResult == false || pDiff.Days <= 0)
 				{
 					System.Windows.Application.Current.Shutdown();
 					return;

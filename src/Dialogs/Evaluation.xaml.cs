@@ -61,7 +61,6 @@ namespace BraveRel.Dialogs
         private void OnClickQuit(object sender, RoutedEventArgs e)
         {
             DialogResult = false;
-            Application.Current.Shutdown();
         }
     }
 }
