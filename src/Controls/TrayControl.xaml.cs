@@ -429,7 +429,7 @@ namespace BraveRel.Controls
 
             cm.Items.Add(new Separator());
             cm.Items.Add(NewMenuItem("Float on the desktop", miFloat_Click, clock));
-            cm.Items.Add(NewMenuItem("Properties...", miProperties_Click, clock));
+            cm.Items.Add(NewMenuItem("Clock Properties...", miProperties_Click, clock));
             cm.Items.Add(new Separator());
             cm.Items.Add(NewMenuItem("Remove clock", miRemoveClock_Click, cs));
             return cm;
@@ -439,7 +439,7 @@ namespace BraveRel.Controls
         {
             ContextMenu cm = new ContextMenu();
             cm.Items.Add(NewMenuItem("Edit countdown...", miEditCountdown_Click, clock.ClockSettings));
-            cm.Items.Add(NewMenuItem("Properties...", miProperties_Click, clock));
+            cm.Items.Add(NewMenuItem("Countdown Clock Properties...", miProperties_Click, clock));
             cm.Items.Add(NewMenuItem("Float on the desktop", miFloat_Click, clock));
             cm.Items.Add(new Separator());
             cm.Items.Add(NewMenuItem("Remove countdown", miRemoveCountdown_Click, clock.ClockSettings));
