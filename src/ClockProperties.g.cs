@@ -1240,7 +1240,7 @@ namespace BraveRel {
         
         private void OnDigitalTimePaddingChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (clockPreview != null && this.clockPreview.ClockSettings != null)
+            if (clockPreview != null && this.clockPreview.ClockSettings != null && !this.m_bUpdateOnly)
             {
                 ((BraveRel.Controls.DigitalClockStyle)this.clockPreview.ClockSettings.ClockStyle).Padding = new Thickness(sliderDigitalTimePadding.Value);
                 BraveRel.Controls.ClockSettings cs = this.clockPreview.ClockSettings;
