@@ -11,8 +11,8 @@ namespace BraveRel.SpaceTime
         #region Constructor
         public WeatherLocations(string strCountryCode, string strSortKey, bool bReverse)
         {
-            // Sorts the global weather list in place, then keeps only entries whose CountryCode
-            // exactly matches (case-sensitive).
+            // Takes a sorted copy of the global weather list, then keeps only entries whose
+            // CountryCode exactly matches (case-sensitive).
             List<WeatherLocation> lstwl = SpaceTimeManager.GetWeatherLocationValueList(strSortKey, bReverse);
             foreach (WeatherLocation wl in lstwl)
             {
