@@ -8,32 +8,18 @@ namespace BraveRel.SpaceTime
     ///<summary>Represents a collection of City, keyed by CityKey.</summary>
     public class CityList : Dictionary<string, City>
     {
-        ///<summary>Gets or sets the file name.</summary>
-        public string FilePath
-        {
-            get { return m_strFilePath; }
-            set { m_strFilePath = value; }
-        }
-
         ///<summary>Gets the status.</summary>
         public string Status
         {
             get { return m_strStatus; }
         }
 
-        private string m_strFilePath = "";
         private string m_strStatus = "NULL";
-
-        public CityList()
-            : base()
-        {
-        }
 
         ///<summary>Initializes an instance of a CityList from the given XML file (CityData.xml).</summary>
         public CityList(string strFilePath)
             : base()
         {
-            m_strFilePath = strFilePath;
             m_strStatus = "OK";
 
             try

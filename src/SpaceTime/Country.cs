@@ -20,10 +20,6 @@ namespace BraveRel.SpaceTime
         private string m_strCapital = "";
         private bool m_bHasStates = false;
 
-        public Country()
-        {
-        }
-
         /// <summary>
         /// A parse failure puts the exception message into Status.
         /// </summary>
@@ -45,15 +41,6 @@ namespace BraveRel.SpaceTime
             {
                 m_strStatus = ex.Message;
             }
-        }
-
-        public string GetXml()
-        {
-            return new XElement("country",
-                new XAttribute("CountryCode", m_strCountryCode),
-                new XAttribute("CountryName", m_strCountryName),
-                new XAttribute("Capital", m_strCapital),
-                new XAttribute("HasStates", m_bHasStates ? "true" : "false")).ToString(SaveOptions.DisableFormatting);
         }
 
         /// <summary>

@@ -7,32 +7,18 @@ namespace BraveRel.SpaceTime
     ///<summary>Represents a collection of Country, keyed by CountryCode.</summary>
     public class CountryList : Dictionary<string, Country>
     {
-        ///<summary>Gets or sets the file name.</summary>
-        public string FilePath
-        {
-            get { return m_strFilePath; }
-            set { m_strFilePath = value; }
-        }
-
         ///<summary>Gets the status.</summary>
         public string Status
         {
             get { return m_strStatus; }
         }
 
-        private string m_strFilePath = "";
         private string m_strStatus = "NULL";
-
-        public CountryList()
-            : base()
-        {
-        }
 
         ///<summary>Initializes an instance of a CountryList from the given XML file (CountryData.xml).</summary>
         public CountryList(string strFilePath)
             : base()
         {
-            m_strFilePath = strFilePath;
             m_strStatus = "OK";
 
             try
