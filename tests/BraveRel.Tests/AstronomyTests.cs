@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Xml.Linq;
 using BraveRel.ProjectionEngine;
 using BraveRel.SpaceTime;
 using Xunit;
@@ -56,23 +55,6 @@ namespace BraveRel.Tests
                 Assert.Equal(anMonth[i], adt[i].Month);
                 Assert.InRange(adt[i].Day, 19, 23);
             }
-        }
-
-        [Fact]
-        public void RuleTimeOf2400IsMidnightOfTheNextDay()
-        {
-            Assert.Equal(new DateTime(2025, 3, 30), Rule("lastSat").EventDate);
-            // The weekday is matched on the rule's own day: Sat>=8 is the 8th, so 00:00 of the 9th.
-            Assert.Equal(new DateTime(2025, 3, 9), Rule("Sat>=8").EventDate);
-        }
-
-        static TimeZoneRule Rule(string strOn)
-        {
-            XElement node = new XElement("timezonerule",
-                new XAttribute("RuleName", "T"), new XAttribute("FromYear", "2020"), new XAttribute("ToYear", "max"),
-                new XAttribute("MonthIn", "Mar"), new XAttribute("RuleOn", strOn), new XAttribute("RuleAt", "24:00"),
-                new XAttribute("RuleSave", "1:00"), new XAttribute("RuleLetter", "S"));
-            return new TimeZoneRule(node, new DateTime(2025, 6, 1), "E%sT");
         }
     }
 }

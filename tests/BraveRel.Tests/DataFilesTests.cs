@@ -99,14 +99,8 @@ namespace BraveRel.Tests
             Assert.Equal("Ocn|AU|NSW|Sydney", wl.APILocationCode);
             Assert.Same(wl, lst.GetWeatherLocation(wl.APILocationCode));
             Assert.Equal("UK", lst.GetWeatherLocation("UK", "Greenwich", "").CountryCode);
-        }
 
-        [Fact]
-        public void WeatherSearchDoesNotReturnACityOfAnotherCountry()
-        {
-            WeatherLocationList lst = new WeatherLocationList(DataFile("WeatherLocations.xml"));
-
-            // Paris is listed for FR only, which sorts after CH.
+            // Paris is listed for FR only, which sorts after CH: no city of another country.
             Assert.Null(lst.GetWeatherLocation("CH", "Paris", ""));
             Assert.Null(lst.GetWeatherLocation("Eur|CH|ZH|Paris"));
         }

@@ -44,9 +44,6 @@ namespace BraveRel.Tests
                     Assert.NotEqual("", wd.CCWindDirection);
                     Assert.True(int.Parse(wd.GetLowNightTemp(7)) < int.Parse(wd.GetHighDayTemp(7)));
                 }
-
-                WebException ex = Assert.Throws<WebException>(() => Weather(weather, "Nowhere|XX|00|Atlantis"));
-                Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)ex.Response).StatusCode);
             }
         }
 

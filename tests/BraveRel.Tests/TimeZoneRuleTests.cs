@@ -29,5 +29,13 @@ namespace BraveRel.Tests
             Assert.Equal(new DateTime(2025, 10, 26, 1, 0, 0), eu.EventDate);
             Assert.Equal(RuleType.STD, eu.DSTorSTD);
         }
+
+        [Fact]
+        public void RuleTimeOf2400IsMidnightOfTheNextDay()
+        {
+            Assert.Equal(new DateTime(2025, 3, 30), Rule("Mar", "lastSat", "24:00", "1:00", 2025).EventDate);
+            // The weekday is matched on the rule's own day: Sat>=8 is the 8th, so 00:00 of the 9th.
+            Assert.Equal(new DateTime(2025, 3, 9), Rule("Mar", "Sat>=8", "24:00", "1:00", 2025).EventDate);
+        }
     }
 }
