@@ -9,10 +9,6 @@ namespace BraveRel.ProjectionEngine
     /// </summary>
     public class Aitoff : Projection
     {
-        public Aitoff()
-        {
-        }
-
         public Aitoff(string strDescription) : base(strDescription)
         {
         }

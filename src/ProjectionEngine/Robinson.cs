@@ -19,10 +19,6 @@ namespace BraveRel.ProjectionEngine
             0.0000, 0.0620, 0.1240, 0.1860, 0.2480, 0.3100, 0.3720, 0.4340, 0.4958, 0.5571,
             0.6176, 0.6769, 0.7346, 0.7903, 0.8435, 0.8936, 0.9394, 0.9761, 1.0000 };
 
-        public Robinson()
-        {
-        }
-
         public Robinson(string strDescription) : base(strDescription)
         {
         }
