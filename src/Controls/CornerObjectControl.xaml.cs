@@ -438,8 +438,6 @@ namespace BraveRel.Controls
 							this.ClockSettings = null;		// release previous data
 							this.ClockSettings = App.g_AESpaceTimeData.GetClockSettingsByID(
 								this.CornerSettings.ClockSettingsID);
-							// The globe turns to the corner's city.
-							this.globeControl.SelectedClock = this.ClockSettings;
 						}
 						break;
 					case CornerObjectSettings.CornerContent.Moon:
@@ -506,6 +504,9 @@ namespace BraveRel.Controls
 				coc.countdownClockObject.ClockSettings = (ClockSettings)args.NewValue;
 			else
 				coc.clockObject.ClockSettings = (ClockSettings)args.NewValue;
+			// The globe turns to the corner's city, also when "Set to" picks another one.
+			if (coc.CornerSettings != null && coc.CornerSettings.ThisCornerContent == CornerObjectSettings.CornerContent.Globe)
+				coc.globeControl.SelectedClock = (ClockSettings)args.NewValue;
 		}
 
 		//Proper Property Wrapping
