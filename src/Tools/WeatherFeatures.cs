@@ -25,12 +25,13 @@ namespace BraveRel.Tools
         }
 
         /// <summary>
-        /// The key is saved first so the check below sees it. A permanent key stored under any
-        /// other vendor subkey also unlocks.
+        /// Only a weather key is saved, so a key entered for another product does not replace a
+        /// stored weather key. A permanent key stored under any other vendor subkey also unlocks.
         /// </summary>
         public WeatherFeatures(string strData) 
         {
-            SaveLicenseRegistrySetting(strData);
+            if (ValidateLicense(strData) == TimeCalcType.Perm)
+                SaveLicenseRegistrySetting(strData);
 
             //unlocked by passed-in string? Say yes!
             if (ValidateLicenseRegistrySettings() == TimeCalcType.Perm)
