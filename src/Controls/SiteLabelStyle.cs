@@ -6,125 +6,28 @@ namespace BraveRel.Controls
     using System.Xml.Serialization;
 
     /// <summary>
-    /// Font and colour of one line of map-label text. It is the sub-label style of a
-    /// SiteLabelStyle and the text part of the style itself. WPF values are kept in XML as their
-    /// invariant strings, so the style stores through XmlSerializer.
+    /// Font and colour of one line of map-label text: a TextStyle with the label defaults. It is
+    /// the sub-label style of a SiteLabelStyle and the text part of the style itself.
     /// </summary>
-    public class SiteLabelTextStyle
+    public class SiteLabelTextStyle : TextStyle
     {
-        private string m_strFontFamily = "Arial";
-        private double m_fFontSize = 24.0;
-        private FontStretch m_fontStretch = FontStretches.Normal;
-        private FontStyle m_fontStyle = FontStyles.Normal;
-        private FontWeight m_fontWeight = FontWeights.Normal;
-        private Color m_colorForeground = Colors.White;
-        private TextDecorationCollection m_textDecorations = new TextDecorationCollection();
-
-        public string FontFamily
+        public SiteLabelTextStyle()
         {
-            get { return m_strFontFamily; }
-            set { m_strFontFamily = value; }
-        }
-
-        public double FontSize
-        {
-            get { return m_fFontSize; }
-            set { m_fFontSize = value; }
-        }
-
-        [XmlIgnore]
-        public FontStretch FontStretch
-        {
-            get { return m_fontStretch; }
-            set { m_fontStretch = value; }
-        }
-
-        [XmlIgnore]
-        public FontStyle FontStyle
-        {
-            get { return m_fontStyle; }
-            set { m_fontStyle = value; }
-        }
-
-        [XmlIgnore]
-        public FontWeight FontWeight
-        {
-            get { return m_fontWeight; }
-            set { m_fontWeight = value; }
-        }
-
-        [XmlIgnore]
-        public Color ForegroundColor
-        {
-            get { return m_colorForeground; }
-            set { m_colorForeground = value; }
+            FontFamily = "Arial";
+            FontSize = 24.0;
+            ForegroundColor = Colors.White;
         }
 
         [XmlIgnore]
         public Brush Foreground
         {
-            get { return new SolidColorBrush(m_colorForeground); }
-        }
-
-        [XmlElement("FontStretch")]
-        public string FontStretchName
-        {
-            get { return new FontStretchConverter().ConvertToInvariantString(m_fontStretch); }
-            set { m_fontStretch = (FontStretch)new FontStretchConverter().ConvertFromInvariantString(value); }
-        }
-
-        [XmlElement("FontStyle")]
-        public string FontStyleName
-        {
-            get { return new FontStyleConverter().ConvertToInvariantString(m_fontStyle); }
-            set { m_fontStyle = (FontStyle)new FontStyleConverter().ConvertFromInvariantString(value); }
-        }
-
-        [XmlElement("FontWeight")]
-        public string FontWeightName
-        {
-            get { return new FontWeightConverter().ConvertToInvariantString(m_fontWeight); }
-            set { m_fontWeight = (FontWeight)new FontWeightConverter().ConvertFromInvariantString(value); }
-        }
-
-        [XmlElement("ForegroundColor")]
-        public string ForegroundColorName
-        {
-            get { return m_colorForeground.ToString(); }
-            set { m_colorForeground = (Color)ColorConverter.ConvertFromString(value); }
-        }
-
-        [XmlIgnore]
-        public TextDecorationCollection TextDecorations
-        {
-            get { return m_textDecorations; }
-            set { m_textDecorations = value; }
-        }
-
-        /// <summary>
-        /// The decorations by location, e.g. "Underline, Strikethrough"; empty for none.
-        /// </summary>
-        [XmlElement("TextDecorations")]
-        public string TextDecorationNames
-        {
-            get
-            {
-                string str = "";
-                foreach (TextDecoration td in m_textDecorations)
-                    str += (str.Length > 0 ? ", " : "") + td.Location.ToString();
-                return str;
-            }
-            set
-            {
-                m_textDecorations = (value == null || value.Length == 0) ? new TextDecorationCollection() :
-                    (TextDecorationCollection)new TextDecorationCollectionConverter().ConvertFromInvariantString(value);
-            }
+            get { return new SolidColorBrush(ForegroundColor); }
         }
 
         internal SiteLabelTextStyle CloneText()
         {
             SiteLabelTextStyle sts = (SiteLabelTextStyle)MemberwiseClone();
-            sts.m_textDecorations = m_textDecorations.Clone();
+            sts.TextDecorations = TextDecorations;
             return sts;
         }
     }
@@ -319,7 +222,7 @@ namespace BraveRel.Controls
         {
             SiteLabelStyle sls = (SiteLabelStyle)MemberwiseClone();
             sls.m_subLabelStyle = m_subLabelStyle.CloneText();
-            sls.TextDecorations = TextDecorations.Clone();
+            sls.TextDecorations = TextDecorations;
             return sls;
         }
     }
