@@ -493,7 +493,7 @@ namespace BraveRel.MapEngine
                 double ze2 = cosGLon * xe - sinGLon * zftemp;
                 double rlat = System.Math.Asin(ye) * BraveRel.ProjectionEngine.ProjUtil.RAD_TO_DEG;
                 double rlon = System.Math.Atan2(zf, ze) * BraveRel.ProjectionEngine.ProjUtil.RAD_TO_DEG;
-                double rlon2 = System.Math.Atan2(zftemp, ze2) * BraveRel.ProjectionEngine.ProjUtil.RAD_TO_DEG;
+                double rlon2 = System.Math.Atan2(sinGLon * xe + cosGLon * zftemp, ze2) * BraveRel.ProjectionEngine.ProjUtil.RAD_TO_DEG;
 
                 System.Windows.Point pt = new System.Windows.Point((float)rlon, (float)rlat);
                 System.Windows.Point pt2 = new System.Windows.Point((float)rlon2, (float)rlat);
