@@ -327,14 +327,14 @@ namespace BraveRel.Controls
         }
 
         /// <summary>
-        /// Height is width divided by the ratio. A width of 2048 with the default ratio of 2 gives
-        /// 1024. This uses ActualWidth, so it gives 0 before layout.
+        /// Height is the image width divided by the ratio. A width of 2048 with the default ratio of
+        /// 2 gives 1024. The control's own height follows, so its frame is the map's.
         /// </summary>
         protected void SetAspectRatio()
         {
-            borderMap.Height = rectMap.ActualWidth / (double)GetValue(MapControl.MapAspectRatioProperty);
-            rectMap.Height = rectMap.ActualWidth / (double)GetValue(MapControl.MapAspectRatioProperty);
-            m_siteCanvas.Height = m_siteCanvas.ActualWidth / (double)GetValue(MapControl.MapAspectRatioProperty);
+            Height = m_fImageWidth / (double)GetValue(MapControl.MapAspectRatioProperty);
+            rectMap.Height = m_fImageWidth / (double)GetValue(MapControl.MapAspectRatioProperty);
+            m_siteCanvas.Height = m_fImageWidth / (double)GetValue(MapControl.MapAspectRatioProperty);
         }
 
         #endregion
