@@ -37,6 +37,8 @@ namespace BraveRel
             {
                 siteLabelPreview.MasterStyle = value;
                 this.txtStyleName.Text = siteLabelPreview.MasterStyle.StyleDisplayName;
+                // The callers put the edited style back by its name, so the name is kept.
+                this.txtStyleName.IsReadOnly = true;
                 this.rectMainTextColor.Fill = siteLabelPreview.MasterStyle.Foreground;
                 this.rectSubTextColor.Fill = siteLabelPreview.MasterStyle.SubLabelStyle.Foreground;
                 this.rectSymbolFillColor.Fill = siteLabelPreview.MasterStyle.SymbolFill;
