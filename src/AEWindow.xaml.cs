@@ -857,6 +857,16 @@ namespace BraveRel {
                 sep.Visibility = Visibility.Collapsed;
             }
 
+            // The sort orders of the tab shown (clocks on tab 0, countdowns on tab 4), the current
+            // one checked.
+            mi = GetMenuItemByTag (m_TrayControl.ContextMenu.Items, "miSortClocks");
+            mi.Visibility = (m_TrayControl.SelectedTab == 0) ? Visibility.Visible : Visibility.Collapsed;
+            foreach (MenuItem miSort in mi.Items) { miSort.IsChecked = ((string) miSort.Tag == m_TrayControl.ClockSort.ToString ()); }
+
+            mi = GetMenuItemByTag (m_TrayControl.ContextMenu.Items, "miSortCountdowns");
+            mi.Visibility = (m_TrayControl.SelectedTab == 4) ? Visibility.Visible : Visibility.Collapsed;
+            foreach (MenuItem miSort in mi.Items) { miSort.IsChecked = ((string) miSort.Tag == m_TrayControl.ClockSort.ToString ()); }
+
             // build clock group listings
             mi = GetMenuItemByTag (m_MapControl.ContextMenu.Items, "miClockGroups");
 
@@ -916,6 +926,15 @@ namespace BraveRel {
             MenuItem mi = sender as MenuItem;
 
             SelectClockGroup ((string) mi.Header);
+        }
+
+        /// <summary>
+        /// The tray keeps one order; the kind it does not apply to falls back to the user order.
+        /// </summary>
+        private void SelectTraySort (object sender, System.Windows.RoutedEventArgs e) {
+            m_TrayControl.ClockSort = (Controls.ClockSort) Enum.Parse (typeof (Controls.ClockSort), (string) ((MenuItem) sender).Tag);
+            m_TrayControl.LayoutClocks (false);
+            m_TrayControl.LayoutCountdownClocks (false);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace BraveRel.Controls
         /// <summary>
         /// Copies the style overrides stored in the settings into the style properties. A style
         /// that is null in the settings leaves the current style, which may be the application
-        /// default, in place.
+        /// default, in place, and is filled from it.
         /// </summary>
         private static void OnClockSettingsChanged(DependencyObject obj,
             DependencyPropertyChangedEventArgs args)
@@ -97,6 +97,12 @@ namespace BraveRel.Controls
                     decorator.DigitalTimeBackground         = ((DigitalClockStyle)clockSettings.ClockStyle).Background;
                 }
 
+                // A text style the settings lack is taken from the face's current one (the default
+                // text style), so Clock properties can change it and it is saved with the clock.
+                OnDigitalTimeTextPropertyChanged(decorator, new DependencyPropertyChangedEventArgs(DigitalTimeTextProperty, null, decorator.DigitalTimeText));
+                OnCityTextPropertyChanged(decorator, new DependencyPropertyChangedEventArgs(CityTextProperty, null, decorator.CityText));
+                OnClockTextPropertyChanged(decorator, new DependencyPropertyChangedEventArgs(ClockTextProperty, null, decorator.ClockText));
+                OnWeatherTextPropertyChanged(decorator, new DependencyPropertyChangedEventArgs(WeatherTextProperty, null, decorator.WeatherText));
             }
         }
         #endregion

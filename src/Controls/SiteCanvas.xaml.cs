@@ -335,7 +335,7 @@ namespace BraveRel.Controls
 		/// A clock tied to the label takes precedence. When one is found, only the clock is removed
 		/// and the event carries the clock ID. Otherwise the free label is removed and the event
 		/// carries the label ID. The lists are changed in place, so the properties report no change
-		/// and labels are not rebuilt here.
+		/// and labels are not rebuilt here. A clock's own ID finds it too, label or not.
 		/// </summary>
 		public void RemoveCityAndClock(Guid labelID, bool bAskFirst)
 		{
@@ -351,7 +351,7 @@ namespace BraveRel.Controls
 			for (int n = 0; n < listClock.Count; n++)
 			{
 				ClockSettings cs = listClock[n];
-				if (cs.LabelSettings != null && cs.LabelSettings.LabelID == labelID)
+				if (cs.ID == labelID || (cs.LabelSettings != null && cs.LabelSettings.LabelID == labelID))
 				{
 					nMatchClock = n;
 					clockID = cs.ID;

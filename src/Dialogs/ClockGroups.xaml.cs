@@ -124,7 +124,7 @@ namespace BraveRel.Dialogs
                                     // The false argument is passed for every clock in the group,
                                     // so each removal happens without further prompting from this
                                     // dialog.
-                                    m_mapControl.RemoveCityAndClock(cs.LabelSettings.LabelID, false);
+                                    m_mapControl.RemoveCityAndClock(cs.ID, false);
                                 }
                             }
 

@@ -317,8 +317,9 @@ namespace BraveRel.SpaceTime
                     {
                         ClockSettings cs = (ClockSettings)SerializationUtility.DeserializeFromXml(strClockSettings, typeof(ClockSettings));
                         City city = SpaceTimeManager.GetCity(cs.CityKey);
-                        // A clock whose city cannot be resolved or whose status is not "OK" is
-                        // still kept, but without a City or weather location attached.
+                        // A clock whose city cannot be resolved (a removed user-added city) or
+                        // whose status is not "OK" is dropped, so nothing lays out a clock without
+                        // a City.
                         if (city != null && city.Status == "OK")
                         {
                             if (TimeZoneVersion.g_bWeatherUnlocked)
@@ -334,8 +335,8 @@ namespace BraveRel.SpaceTime
                             }
 
                             cs.City = city;
+                            m_alClockSettings.Add(cs);
                         }
-                        m_alClockSettings.Add(cs);
                     }
                     catch (Exception ex)
                     {
@@ -350,7 +351,9 @@ namespace BraveRel.SpaceTime
                     try
                     {
                         ClockSettings cs = (ClockSettings)SerializationUtility.DeserializeFromXml(strClockSettings, typeof(ClockSettings));
-                        m_alCountdownSettings.Add(cs);
+                        // Likewise a countdown whose city is gone.
+                        if (SpaceTimeManager.GetCity(cs.CityKey) != null)
+                            m_alCountdownSettings.Add(cs);
                     }
                     catch (Exception ex)
                     {
