@@ -1347,10 +1347,13 @@ namespace BraveRel {
         private void ShowCountdownWindow_Click (object sender, RoutedEventArgs e) {
             if (m_countdownWindow == null) {
                 m_countdownWindow = new Tellenix.AOGCountdownWindow () { Owner = this };
-                m_countdownWindow.Closed += delegate { m_countdownWindow = null; };
+                m_countdownWindow.Closed += delegate { m_countdownWindow = null; ((MenuItem) sender).IsChecked = false; };
                 m_countdownWindow.UpdateCountdownPanel ();
+                m_countdownWindow.Show ();
+                ((MenuItem) sender).IsChecked = true;
+            } else {
+                m_countdownWindow.Close ();
             }
-            m_countdownWindow.Show ();
         }
 
         private void ShowClockGroups (object sender, RoutedEventArgs e) {

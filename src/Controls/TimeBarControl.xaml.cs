@@ -58,9 +58,10 @@ namespace BraveRel.Controls
             // Clearing the clock does not trigger a redraw.
             if (tbc.TimeBarClock != null)
             {
-                // Setting CurrentTime runs OnDateTimeInvalidated, which redraws the bar. A new
-                // clock therefore causes an immediate redraw at the present time.
+                // Setting CurrentTime redraws the bar only when the time differs from the last
+                // one (often not, within the clock's resolution), so the new clock redraws it here.
                 tbc.CurrentTime = DateTime.UtcNow;
+                OnDateTimeInvalidated(d, e);
             }
         }
 
@@ -81,6 +82,7 @@ namespace BraveRel.Controls
             if (tbc.TimeBarBottomClock != null)
             {
                 tbc.CurrentTime = DateTime.UtcNow;
+                OnDateTimeInvalidated(d, e);
                 // This mirrors the markers vertically about y = 25 and moves the bar to the top of
                 // the outer canvas. It is never undone, so it takes effect only once per control,
                 // even if the bottom clock is later cleared.

@@ -191,7 +191,7 @@ namespace BraveRel.Controls
         }
 
         /// <summary>
-        /// Shows one time bar per clock of the group against the given clock.
+        /// Shows the time difference of the given clock with each other clock of the group.
         /// </summary>
         public void ShowTimeDifferenceGroup(ClockSettings cs, string strGroupName)
         {
@@ -200,11 +200,10 @@ namespace BraveRel.Controls
             {
                 if (csGroup.GroupName == strGroupName && csGroup.ID != cs.ID)
                 {
-                    TimeBarControl timeBar = new TimeBarControl();
-                    timeBar.TimeBarClock = cs;
-                    timeBar.TimeBarBottomClock = csGroup;
-                    timeBar.CurrentTime = DateTime.UtcNow;
-                    pnlTimeDifferenceGroup.Children.Add(timeBar);
+                    TimeDifferenceControl timeDiff = new TimeDifferenceControl();
+                    timeDiff.LeftClock = cs;
+                    timeDiff.RightClock = csGroup;
+                    pnlTimeDifferenceGroup.Children.Add(timeDiff);
                 }
             }
             m_TimeDifference.Visibility = Visibility.Collapsed;
@@ -254,7 +253,7 @@ namespace BraveRel.Controls
                 {
                     if (MoreInformationClock != null) { m_MoreInformation.CurrentTime = value; }
                     m_TimeDifference.CurrentTime = value;
-                    foreach (TimeBarControl timeBar in pnlTimeDifferenceGroup.Children) { timeBar.CurrentTime = value; }
+                    foreach (TimeDifferenceControl timeDiff in pnlTimeDifferenceGroup.Children) { timeDiff.CurrentTime = value; }
                 }
             }
         }
@@ -327,7 +326,7 @@ namespace BraveRel.Controls
             foreach (ClockSettings cs in alSorted)
             {
                 CountdownClockSettings ccs = cs.CountdownClockSettings;
-                while (ccs.AnnualEvent && ccs.EventDateTime < DateTime.UtcNow)
+                while (ccs.AnnualEvent && ccs.EventDateTime < new AstroTime(cs.City, DateTime.UtcNow).LocalTime)
                 {
                     ccs.EventDateTime = ccs.EventDateTime.AddYears(1);
                 }

@@ -69,7 +69,7 @@ namespace BraveRel.Tellenix
             clock.ClockSettings.CountdownClockSettings.AstroTime.DT = (DateTime) args.NewValue;
 
             TimeSpan ts = clock.ClockSettings.CountdownClockSettings.EventDateTime -
-                                clock.ClockSettings.CountdownClockSettings.AstroTime.DT;
+                                clock.ClockSettings.CountdownClockSettings.AstroTime.LocalTime;
 
             // Bands: over 15 up to 30 minutes, over 0 up to 15 minutes, and zero or less. With
             // more than 30 minutes left no branch runs, so the last colour set stays.
