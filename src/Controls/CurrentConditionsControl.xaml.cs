@@ -235,14 +235,22 @@ namespace BraveRel.Controls
         {
             // Single shot: disabled first so each fade-out triggers one lookup.
             m_timerLoadWeatherAfterFadeOut.IsEnabled = false;
+            // The tab's clock may have been removed since the fade-out armed the timer.
+            if (ClockSettings == null)
+                return;
             WeatherDocument wd = BraveRel.App.g_AESpaceTimeData.GetWeatherConditionsByID(ClockSettings.ID);
-            if (wd != null)
+            // Only fresh data is assigned, and it ends the pending request; stale or missing data
+            // leaves the "Loading weather..." cover up and starts a fetch unless one is pending,
+            // and the next fade-out takes its result from the cache.
+            if (wd != null && DateTime.UtcNow.Ticks <= (wd.LastWeatherUpdate + TimeSpan.FromSeconds(BraveRel.SpaceTime.SpaceTimeManager.g_nWeatherUpdateSeconds)).Ticks)
             {
-                DateTime now = DateTime.UtcNow;
-                // Only fresh data is assigned; stale or missing data leaves the "Loading
-                // weather..." cover up until the next fade-out.
-                if (now.Ticks <= (wd.LastWeatherUpdate + TimeSpan.FromSeconds(BraveRel.SpaceTime.SpaceTimeManager.g_nWeatherUpdateSeconds)).Ticks)
-                    WeatherConditions = wd;
+                ClockSettings.WeatherRequested = false;
+                WeatherConditions = wd;
+            }
+            else if (BraveRel.Tools.TimeZoneVersion.g_bWeatherUnlocked && !ClockSettings.WeatherRequested)
+            {
+                ClockSettings.WeatherRequested = true;
+                new WeatherFetcher(this, ClockSettings);
             }
         }
 

@@ -133,17 +133,12 @@ namespace BraveRel.Controls
         {
             TrayControl tray = (TrayControl)d;
             // The conditions control takes the city's weather from the shared cache (the seven
-            // day forecast follows it), filled by the clock and label fetchers; a city nobody
-            // fetches yet gets its own fetch here.
+            // day forecast follows it) and fetches it when it is missing or stale.
             tray.m_CurrentConditions.WeatherConditions = null;
             tray.m_CurrentConditions.ClockSettings = tray.WeatherClock;
             if (tray.WeatherClock != null)
             {
                 Properties.Settings.Default.WeatherClockSettingsID = tray.WeatherClock.ID;
-                if (TimeZoneVersion.g_bWeatherUnlocked && App.g_AESpaceTimeData.GetWeatherConditionsByID(tray.WeatherClock.ID) == null)
-                {
-                    new WeatherFetcher(tray, tray.WeatherClock);
-                }
                 if (tray.tabWeather.Visibility == Visibility.Visible)
                 {
                     tray.tabTray.SelectedItem = tray.tabWeather;
