@@ -71,6 +71,8 @@ namespace BraveRel.Controls
             InitializeComponent();
 
             AddHandler(AEClockControl.CountdownCompleteEvent, new RoutedEventHandler(OnCountdownComplete));
+            AddHandler(CurrentConditionsControl.SevenDayForecastClickedEvent, new RoutedEventHandler(OnForecastLinkClicked));
+            AddHandler(SevenDayForecast.MiniForecastClickedEvent, new RoutedEventHandler(OnForecastLinkClicked));
         }
 
         public MapControl MapControlObject
@@ -224,6 +226,17 @@ namespace BraveRel.Controls
         private static bool IsClock(ClockSettings cs, Guid id)
         {
             return cs != null && (cs.ID == id || (cs.LabelSettings != null && cs.LabelSettings.LabelID == id));
+        }
+
+        /// <summary>
+        /// The Weather tab shows the current conditions or the seven day forecast; each one's
+        /// link switches to the other.
+        /// </summary>
+        private void OnForecastLinkClicked(object sender, RoutedEventArgs e)
+        {
+            bool bWeekly = e.RoutedEvent == CurrentConditionsControl.SevenDayForecastClickedEvent;
+            m_CurrentConditions.Visibility = bWeekly ? Visibility.Collapsed : Visibility.Visible;
+            m_SevenDayForecast.Visibility = bWeekly ? Visibility.Visible : Visibility.Collapsed;
         }
 
         #endregion
