@@ -77,6 +77,11 @@ namespace BraveRel.Tools
 			        // rejects a declaration that is not at the start of the document.
 			        value = value.Replace("<?xml version=\"1.0\" encoding=\"utf-16\"?>", "");
 			        value = value.Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "");
+			        // A plain string setting is escaped, so one holding & or < still loads.
+			        if (propvalue.Property.SerializeAs == System.Configuration.SettingsSerializeAs.String)
+			        {
+				        value = System.Security.SecurityElement.Escape(value);
+			        }
 			        section += "\n\t\t\t\t<value>" + value + "</value>";
 			        section += "\n\t\t\t</setting>";
 		        }
@@ -88,8 +93,7 @@ namespace BraveRel.Tools
 	        m_doc = new System.Xml.XmlDocument();
             try
             {
-                // A value that is not well-formed XML makes LoadXml throw; the error is only
-                // traced, and the file on disk stays as it was.
+                // An error is only traced, and the file on disk stays as it was.
                 m_doc.LoadXml(section);
                 m_doc.Save(m_strSettingsPath);
             }
@@ -124,9 +128,10 @@ namespace BraveRel.Tools
                 System.Xml.XmlNode xn = m_doc.SelectSingleNode("//configuration/userSettings/BraveRel.Properties.Settings/setting[@name = '" + prop.Name + "']/value");
 		        if (xn != null)
 		        {
-			        // InnerXml keeps nested markup, so values written as XML come back as the same
-			        // fragment that was saved.
-			        propval.SerializedValue = xn.InnerXml;
+			        // InnerXml keeps nested markup, so values written as XML (and string values an
+			        // older file holds unescaped) come back as the same fragment that was saved; an
+			        // escaped string comes back as its text.
+			        propval.SerializedValue = xn.SelectSingleNode("*") == null ? xn.InnerText : xn.InnerXml;
 		        }
 	        }
 	        // Freshly loaded values are marked clean so they are not treated as changed and
