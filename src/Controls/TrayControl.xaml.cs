@@ -71,6 +71,8 @@ namespace BraveRel.Controls
             InitializeComponent();
 
             AddHandler(AEClockControl.CountdownCompleteEvent, new RoutedEventHandler(OnCountdownComplete));
+            AddHandler(CurrentConditionsControl.SevenDayForecastClickedEvent, new RoutedEventHandler(OnForecastLinkClicked));
+            AddHandler(SevenDayForecast.MiniForecastClickedEvent, new RoutedEventHandler(OnForecastLinkClicked));
         }
 
         public MapControl MapControlObject
@@ -133,17 +135,12 @@ namespace BraveRel.Controls
         {
             TrayControl tray = (TrayControl)d;
             // The conditions control takes the city's weather from the shared cache (the seven
-            // day forecast follows it), filled by the clock and label fetchers; a city nobody
-            // fetches yet gets its own fetch here.
+            // day forecast follows it) and fetches it when it is missing or stale.
             tray.m_CurrentConditions.WeatherConditions = null;
             tray.m_CurrentConditions.ClockSettings = tray.WeatherClock;
             if (tray.WeatherClock != null)
             {
                 Properties.Settings.Default.WeatherClockSettingsID = tray.WeatherClock.ID;
-                if (TimeZoneVersion.g_bWeatherUnlocked && App.g_AESpaceTimeData.GetWeatherConditionsByID(tray.WeatherClock.ID) == null)
-                {
-                    new WeatherFetcher(tray, tray.WeatherClock);
-                }
                 if (tray.tabWeather.Visibility == Visibility.Visible)
                 {
                     tray.tabTray.SelectedItem = tray.tabWeather;
@@ -228,6 +225,17 @@ namespace BraveRel.Controls
         private static bool IsClock(ClockSettings cs, Guid id)
         {
             return cs != null && (cs.ID == id || (cs.LabelSettings != null && cs.LabelSettings.LabelID == id));
+        }
+
+        /// <summary>
+        /// The Weather tab shows the current conditions or the seven day forecast; each one's
+        /// link switches to the other.
+        /// </summary>
+        private void OnForecastLinkClicked(object sender, RoutedEventArgs e)
+        {
+            bool bWeekly = e.RoutedEvent == CurrentConditionsControl.SevenDayForecastClickedEvent;
+            m_CurrentConditions.Visibility = bWeekly ? Visibility.Collapsed : Visibility.Visible;
+            m_SevenDayForecast.Visibility = bWeekly ? Visibility.Visible : Visibility.Collapsed;
         }
 
         #endregion
