@@ -26,12 +26,22 @@ namespace BraveRel.Tests
         {
             XElement root = XElement.Load(DataFile("TimeZoneData.xml"));
             Assert.NotNull(root.Element("Backward"));
+            int nYear = DateTime.Now.Year;
             foreach (XElement node in root.Descendants("timezone"))
             {
                 BraveRel.SpaceTime.TimeZone tz = new BraveRel.SpaceTime.TimeZone(node);
                 Assert.Equal("OK", tz.Status);
                 Assert.True(tz.HasCurrentRule, tz.ZoneName);
+                // The offsets the machine's tz database (Mono reads /usr/share/zoneinfo) gives mid-January and mid-July.
+                TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(tz.ZoneName);
+                foreach (int nMonth in new[] { 1, 7 })
+                    Assert.True(tzi.GetUtcOffset(new DateTime(nYear, nMonth, 15, 12, 0, 0, DateTimeKind.Utc)).TotalMinutes == tz.GetGMTOffset(new DateTime(nYear, nMonth, 15)), tz.ZoneName + " " + nMonth);
             }
+            // GetTimeZone follows a retired name to a shipped zone; LoadBackwardLinks adds each name once.
+            string[] astrZones = root.Descendants("timezone").Select(z => z.Attribute("ZoneName").Value).ToArray();
+            XElement[] aLinks = root.Element("Backward").Elements("Link").ToArray();
+            Assert.All(aLinks, l => Assert.Contains(l.Attribute("New").Value, astrZones));
+            Assert.Equal(aLinks.Length, aLinks.Select(l => l.Attribute("Old").Value).Distinct().Count());
         }
 
         [Fact]
@@ -43,9 +53,17 @@ namespace BraveRel.Tests
             Assert.Equal(-300, tzNY.GetGMTOffset(new DateTime(nYear, 1, 15)));
             Assert.Equal("EDT", tzNY.DSTAbbreviation);
 
-            BraveRel.SpaceTime.TimeZone tzSydney = Zone("Australia/Sydney");
-            Assert.Equal(600, tzSydney.GetGMTOffset(new DateTime(nYear, 7, 1)));
-            Assert.Equal(660, tzSydney.GetGMTOffset(new DateTime(nYear, 1, 15)));
+            // Zone, then its offsets on 15 January and 15 July (minutes) as the tz database (2025b) gives them.
+            object[][] aZones = { new object[] { "Australia/Sydney", 660, 600 }, new object[] { "Europe/Oslo", 60, 120 },
+                new object[] { "America/Sao_Paulo", -180, -180 }, new object[] { "Australia/Adelaide", 630, 570 },
+                new object[] { "Asia/Kathmandu", 345, 345 }, new object[] { "Pacific/Chatham", 825, 765 },
+                new object[] { "America/St_Johns", -210, -150 } };
+            foreach (object[] aZone in aZones)
+            {
+                BraveRel.SpaceTime.TimeZone tz = Zone((string)aZone[0]);
+                Assert.Equal(aZone[1], tz.GetGMTOffset(new DateTime(nYear, 1, 15)));
+                Assert.Equal(aZone[2], tz.GetGMTOffset(new DateTime(nYear, 7, 15)));
+            }
         }
 
         [Fact]
@@ -78,13 +96,22 @@ namespace BraveRel.Tests
             Assert.Equal("OK", lstCountries.Status);
             Assert.Equal("OK", lstStates.Status);
 
+            // A capital is a shipped city or empty: SpaceTimeManager then names the capital's city after the country.
             foreach (Country country in lstCountries.Values)
-                Assert.Contains(lstCities.Values, c => c.CityName == country.Capital && c.CountryCode == country.CountryCode);
+                Assert.True(country.Capital.Length == 0 || lstCities.Values.Any(c => c.CityName == country.Capital && c.CountryCode == country.CountryCode), country.CountryCode);
             Assert.True(lstCountries.GetCountry("AU").HasStates);
             Assert.False(lstCountries.GetCountry("UK").HasStates);
+            Assert.Equal("Norway", lstCountries.GetCountry("NO").CountryName);
 
+            // TimeZoneList(country) and TimeZoneList(state), which go through SpaceTimeManager (no load under Mono),
+            // take the zones whose location has the country's code, and the state's own zone by name.
+            XElement[] aZones = XElement.Load(DataFile("TimeZoneData.xml")).Descendants("timezone").ToArray();
+            Assert.Equal(new[] { "Europe/Oslo" }, aZones.Where(z => z.Element("zonelocation").Attribute("CountryCode").Value == "NO").Select(z => z.Attribute("ZoneName").Value));
             foreach (State state in lstStates.Values)
-                Assert.NotNull(lstCities.GetCity(state.Capital + ", " + state.StateCode + " " + state.CountryCode));
+                Assert.Contains(aZones, z => z.Attribute("ZoneName").Value == state.TimezoneName);
+            State oregon = lstStates.GetState("US", "OR");
+            Assert.Equal("Salem", oregon.Capital);
+            Assert.Equal("America/Los_Angeles", oregon.TimezoneName);
             Assert.Equal("Olympia", lstStates.GetState("US", "WA").Capital);
             Assert.Null(lstStates.GetState("CA", "NSW"));
         }
