@@ -351,8 +351,9 @@ namespace BraveRel.SpaceTime
                     try
                     {
                         ClockSettings cs = (ClockSettings)SerializationUtility.DeserializeFromXml(strClockSettings, typeof(ClockSettings));
-                        // Likewise a countdown whose city is gone.
-                        if (SpaceTimeManager.GetCity(cs.CityKey) != null)
+                        // Likewise a countdown whose city is gone; the city found is kept, as for clocks.
+                        cs.City = SpaceTimeManager.GetCity(cs.CityKey);
+                        if (cs.City != null)
                             m_alCountdownSettings.Add(cs);
                     }
                     catch (Exception ex)
