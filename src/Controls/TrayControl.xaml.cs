@@ -322,15 +322,11 @@ namespace BraveRel.Controls
 
         /// <summary>
         /// Rebuilds one clock per countdown; an annual event already past moves on to its next
-        /// year.
+        /// year before the countdowns are sorted.
         /// </summary>
         public void LayoutCountdownClocks(bool bShowTab)
         {
             List<ClockSettings> alSorted = new List<ClockSettings>(App.g_AESpaceTimeData.CountdownSettings);
-            SortClocks(alSorted);
-
-            gridCountdowns.Children.Clear();
-            m_alCountdowns.Clear();
             foreach (ClockSettings cs in alSorted)
             {
                 CountdownClockSettings ccs = cs.CountdownClockSettings;
@@ -338,7 +334,13 @@ namespace BraveRel.Controls
                 {
                     ccs.EventDateTime = ccs.EventDateTime.AddYears(1);
                 }
+            }
+            SortClocks(alSorted);
 
+            gridCountdowns.Children.Clear();
+            m_alCountdowns.Clear();
+            foreach (ClockSettings cs in alSorted)
+            {
                 AEClockControl clock = NewClock(cs);
                 clock.ContextMenu = BuildCountdownMenu(clock);
                 m_alCountdowns.Add(clock);
