@@ -140,8 +140,9 @@ namespace BraveRel.Dialogs
                             }
                         }
 
-                        // These run even when the user answers No, so the selection must be made
-                        // again before Rename or Remove can be used.
+                        // Answering No leaves everything as it was. After a removal the selection
+                        // must be made again before Rename or Remove can be used.
+                        if (res != MessageBoxResult.Yes) return;
                         btnRemove.IsEnabled = false;
                         btnEdit.IsEnabled = false;
 
