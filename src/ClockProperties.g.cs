@@ -375,7 +375,7 @@ namespace BraveRel {
                 {
                     foreach (BraveRel.Controls.AEClockControl clockControl in m_alClocks)
                     {
-                        if (clockControl.ClockSettings.GroupName == BraveRel.Properties.Settings.Default.SelectedClockGroupName)
+                        if (m_bCountdown || clockControl.ClockSettings.GroupName == BraveRel.Properties.Settings.Default.SelectedClockGroupName)
                         {
                             BraveRel.SpaceTime.City city = BraveRel.SpaceTime.SpaceTimeManager.GetCity(clockControl.ClockSettings.CityKey);
                             System.Guid guid = clockControl.ClockSettings.ID;
