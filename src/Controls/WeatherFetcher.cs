@@ -39,6 +39,9 @@ namespace BraveRel.Controls
 
 		void m_WeatherWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			// The weather tab reads the cache itself, so its pending request just ends here, found or not.
+			if (m_objCaller.GetType() == typeof(CurrentConditionsControl))
+				m_cs.WeatherRequested = false;
 			// Stays -1 when the settings are null or no weather location was found, so nothing is
 			// delivered.
 			if (m_nWeatherDocIndex != -1)
