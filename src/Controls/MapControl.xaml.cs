@@ -87,9 +87,9 @@ namespace BraveRel.Controls
                 gridLatLonGrid.RenderTransform = null;
                 m_siteCanvas.RenderTransform = null;
 
-                // Every region uses scale 3 about the point (1024, 512), then adds a per-region
-                // shift. For Europe the pivot stays at (1024, 512) after scaling and is then
-                // shifted by (-512, 768), so it lands at (512, 1280).
+                // Every region uses scale 3 about the map's centre, then adds a per-region
+                // shift given for a 1024-high map, as the zoomed image's 2048x1024 frame is.
+                // ZoomTranslation scales the vertical shift to the map's height.
                 if (m_MapZoom != MapZoom.ZoomGlobe)
                 {
                     switch (m_MapZoom)
@@ -328,13 +328,15 @@ namespace BraveRel.Controls
 
         /// <summary>
         /// Height is the image width divided by the ratio. A width of 2048 with the default ratio of
-        /// 2 gives 1024. The control's own height follows, so its frame is the map's.
+        /// 2 gives 1024. The control's own height follows, so its frame is the map's, and the zoom
+        /// is set again so that its transforms follow the new height.
         /// </summary>
         protected void SetAspectRatio()
         {
             Height = m_fImageWidth / (double)GetValue(MapControl.MapAspectRatioProperty);
             rectMap.Height = m_fImageWidth / (double)GetValue(MapControl.MapAspectRatioProperty);
             m_siteCanvas.Height = m_fImageWidth / (double)GetValue(MapControl.MapAspectRatioProperty);
+            MapZoomProperty = m_MapZoom;
         }
 
         #endregion
@@ -632,15 +634,17 @@ namespace BraveRel.Controls
         #region Private Methods
 
         /// <summary>
-        /// Labels and grid get separate but identical transform groups.
+        /// Labels and grid get separate but identical transform groups. The zoomed image's
+        /// 2048x1024 frame is stretched to the map's height, so its vertical shift is too.
         /// </summary>
         private void ZoomTranslation()
         {
+            double fHeight = m_fImageWidth / (double)GetValue(MapControl.MapAspectRatioProperty);
             ScaleTransform scaleTransform = new ScaleTransform(m_fZoomScale, m_fZoomScale);
             scaleTransform.CenterX = 1024;
-            scaleTransform.CenterY = 512;
+            scaleTransform.CenterY = fHeight / 2;
 
-            TranslateTransform translateTransform = new TranslateTransform(m_fZoomTranslateX, m_fZoomTranslateY);
+            TranslateTransform translateTransform = new TranslateTransform(m_fZoomTranslateX, m_fZoomTranslateY * fHeight / 1024);
 
             // Children apply in order: first scale about the centre, then translate. Reversing
             // them would scale the shift by 3 as well.
@@ -652,9 +656,9 @@ namespace BraveRel.Controls
 
             ScaleTransform tsScaleTransform = new ScaleTransform(m_fZoomScale, m_fZoomScale);
             tsScaleTransform.CenterX = 1024;
-            tsScaleTransform.CenterY = 512;
+            tsScaleTransform.CenterY = fHeight / 2;
 
-            TranslateTransform tsTranslateTransform = new TranslateTransform(m_fZoomTranslateX, m_fZoomTranslateY);
+            TranslateTransform tsTranslateTransform = new TranslateTransform(m_fZoomTranslateX, m_fZoomTranslateY * fHeight / 1024);
 
             TransformGroup transformGroupLatLonGrid = new TransformGroup();
             transformGroupLatLonGrid.Children.Add(tsScaleTransform);
