@@ -668,18 +668,21 @@ namespace BraveRel.Controls
         }
 
         /// <summary>
-        /// Lines are drawn every 15 degrees in logical (image) coordinates. Latitudes run from -90
-        /// to 75, giving 12 lines, and longitudes from -180 to 165, giving 24 lines. The 90 and 180
-        /// lines are not drawn.
+        /// Lines are drawn every 15 degrees in screen coordinates, the map's size at its ratio.
+        /// Latitudes run from -90 to 75, giving 12 lines, and longitudes from -180 to 165, giving
+        /// 24 lines. The 90 and 180 lines are not drawn. Robinson gets no grid, because its
+        /// meridians curve and these straight ones fit only the lat/long map.
         /// </summary>
         private void PlotGridLines()
         {
             gridLatLonGrid.Children.Clear();
+            if (m_MapProjection == MapProjection.Robinson)
+                return;
 
             // Create Canvas to drop lat lon grid onto
             Canvas canvasLatLonGrid = new Canvas();
-            canvasLatLonGrid.Width = m_fImageWidth;
-            canvasLatLonGrid.Height = m_fImageHeight;
+            canvasLatLonGrid.Width = m_rectScreenExtents.Width;
+            canvasLatLonGrid.Height = m_rectScreenExtents.Height;
             gridLatLonGrid.Children.Add(canvasLatLonGrid);
 
             double fScreenXStart = 0;
@@ -693,10 +696,10 @@ namespace BraveRel.Controls
             {
                 Line line = new Line();
                 // Each parallel runs from longitude 180 to -180 at a fixed latitude.
-                m_LogicalMapBase.GeoToScreen(180, fLat, ref fScreenXStart, ref fScreenYStart);
+                m_ScreenMapBase.GeoToScreen(180, fLat, ref fScreenXStart, ref fScreenYStart);
                 line.X1 = fScreenXStart;
                 line.Y1 = fScreenYStart;
-                m_LogicalMapBase.GeoToScreen(-180, fLat, ref fScreenXEnd, ref fScreenYEnd);
+                m_ScreenMapBase.GeoToScreen(-180, fLat, ref fScreenXEnd, ref fScreenYEnd);
                 line.X2 = fScreenXEnd;
                 line.Y2 = fScreenYEnd;
                 line.Stroke = Brushes.WhiteSmoke;
@@ -711,10 +714,10 @@ namespace BraveRel.Controls
             for (fLon = -180.0; fLon < 180.0; )
             {
                 Line line = new Line();
-                m_LogicalMapBase.GeoToScreen(fLon, 90, ref fScreenXStart, ref fScreenYStart);
+                m_ScreenMapBase.GeoToScreen(fLon, 90, ref fScreenXStart, ref fScreenYStart);
                 line.X1 = fScreenXStart;
                 line.Y1 = fScreenYStart;
-                m_LogicalMapBase.GeoToScreen(fLon, -90.0, ref fScreenXEnd, ref fScreenYEnd);
+                m_ScreenMapBase.GeoToScreen(fLon, -90.0, ref fScreenXEnd, ref fScreenYEnd);
                 line.X2 = fScreenXEnd;
                 line.Y2 = fScreenYEnd;
                 line.Stroke = Brushes.WhiteSmoke;
