@@ -780,7 +780,8 @@ namespace BraveRel {
         /// labels, tab-dependent tray items and the clock group submenus.
         /// </summary>
         private void AEWindow_MouseRightButtonDown (object sender, System.Windows.Input.MouseButtonEventArgs e) {
-            m_ptRightClick = e.GetPosition ((IInputElement) m_MapControl);
+            // Read on the site canvas, so the zoom on it is undone and ScreenToGeo gets map coordinates.
+            m_ptRightClick = e.GetPosition ((IInputElement) m_MapControl.m_siteCanvas);
 
             MenuItem mi = GetMenuItemByTag (m_MapControl.ContextMenu.Items, "miHideMap");
 
