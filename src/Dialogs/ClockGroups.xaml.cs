@@ -138,32 +138,31 @@ namespace BraveRel.Dialogs
                                     break;
                                 }
                             }
-                        }
 
-                        // Answering No leaves everything as it was. After a removal the selection
-                        // must be made again before Rename or Remove can be used.
-                        if (res != MessageBoxResult.Yes) return;
-                        btnRemove.IsEnabled = false;
-                        btnEdit.IsEnabled = false;
+                            // After a removal the selection must be made again before Rename or
+                            // Remove can be used. Answering No leaves everything as it was.
+                            btnRemove.IsEnabled = false;
+                            btnEdit.IsEnabled = false;
 
-                        // If the removed group was the active one, switch to the first remaining
-                        // group and rebuild the tray and map. With no groups left, the selection
-                        // becomes an empty name and no relayout happens.
-                        if (Properties.Settings.Default.SelectedClockGroupName == strToRemove)
-                        {
-                            if (App.g_AESpaceTimeData.ClockGroupNames.Count > 0)
+                            // If the removed group was the active one, switch to the first
+                            // remaining group and rebuild the tray and map. With no groups left,
+                            // the selection becomes an empty name and no relayout happens.
+                            if (Properties.Settings.Default.SelectedClockGroupName == strToRemove)
                             {
-                                Properties.Settings.Default.SelectedClockGroupName = App.g_AESpaceTimeData.ClockGroupNames[0];
-                                m_trayControl.LayoutClocks(true);
-                                m_mapControl.InitializeMapControl();
+                                if (App.g_AESpaceTimeData.ClockGroupNames.Count > 0)
+                                {
+                                    Properties.Settings.Default.SelectedClockGroupName = App.g_AESpaceTimeData.ClockGroupNames[0];
+                                    m_trayControl.LayoutClocks(true);
+                                    m_mapControl.InitializeMapControl();
+                                }
+                                else
+                                {
+                                    Properties.Settings.Default.SelectedClockGroupName = "";
+                                }
                             }
-                            else
-                            {
-                                Properties.Settings.Default.SelectedClockGroupName = "";
-                            }
-                        }
 
-                        LoadGroupNames();
+                            LoadGroupNames();
+                        }
                     }
                 }
             }
