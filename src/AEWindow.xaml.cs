@@ -1104,9 +1104,9 @@ namespace BraveRel {
 
 					// Update the clock group label settings
                     foreach (Controls.ClockSettings cs in App.g_AESpaceTimeData.ClockSettings) {
-						// Only clocks in the selected group are restyled; this assumes each such
-						// clock has LabelSettings.
-						if (cs.GroupName == Properties.Settings.Default.SelectedClockGroupName) {
+						// Only clocks in the selected group that have LabelSettings are
+						// restyled.
+						if ((cs.LabelSettings != null) && (cs.GroupName == Properties.Settings.Default.SelectedClockGroupName)) {
 							cs.LabelSettings.SiteLabelStyleDisplayName = dlgLabel.SelectedStyle.StyleDisplayName;
 						}
 					}
@@ -1148,7 +1148,7 @@ namespace BraveRel {
 
 					// Update the clock group label settings
                     foreach (Controls.ClockSettings cs in App.g_AESpaceTimeData.ClockSettings) {
-						if (cs.GroupName == Properties.Settings.Default.SelectedClockGroupName) {
+						if ((cs.LabelSettings != null) && (cs.GroupName == Properties.Settings.Default.SelectedClockGroupName)) {
 							cs.LabelSettings.SiteLabelStyleDisplayName = dlgLabel.SelectedStyle.StyleDisplayName;
 						}
 					}
