@@ -552,13 +552,15 @@ namespace BraveRel.Controls
         }
 
         /// <summary>
-        /// The new value is cast and read without a null check, so setting null throws here after
-        /// ApplySiteLabelSettings ignores it.
+        /// Setting null returns here after ApplySiteLabelSettings ignores it.
         /// </summary>
         private static void OnSiteLabelSettingsChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             SiteLabelButton slb = obj as SiteLabelButton;
             slb.ApplySiteLabelSettings((SiteLabelSettings)args.NewValue);
+
+            if (args.NewValue == null)
+                return;
 
             ClockSettings cs = App.g_AESpaceTimeData.GetClockSettingsByLabelID(((SiteLabelSettings)args.NewValue).LabelID);
 
