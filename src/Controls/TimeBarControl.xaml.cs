@@ -511,6 +511,10 @@ namespace BraveRel.Controls
 
                 fMSunrise = ComputeTimePos(riseset.Sunrise.EventTime);
                 TopSunriseMrk.SetValue(Canvas.LeftProperty, fMSunrise);
+                TopSunriseMrk.SetValue(OpacityProperty, 1.0);
+                strTopSunriseText.SetValue(OpacityProperty, 1.0);
+                lineTopSunrise.SetValue(OpacityProperty, 1.0);
+                lineTopSunriseJog.SetValue(OpacityProperty, 1.0);
                 ComputeTextPos(ref strTopSunriseText, ref lineTopSunriseJog, ref lineTopSunrise, sRiseText, fMSunrise, true);
 
                 if (m_bShowAllMarks == true)
@@ -565,12 +569,16 @@ namespace BraveRel.Controls
 
                     fMSunset = ComputeTimePos(riseset.Sunset.EventTime);
                     TopSunsetMrk.SetValue(Canvas.LeftProperty, fMSunset);
+                    TopSunsetMrk.SetValue(OpacityProperty, 1.0);
+                    lineTopSunset.SetValue(OpacityProperty, 1.0);
+                    lineTopSunsetJog.SetValue(OpacityProperty, 1.0);
                     ComputeTextPos(ref strTopSunsetText, ref lineTopSunsetJog, ref lineTopSunset, sSetText, fMSunset, false);
 
                     if (m_bShowAllMarks == true)
                     {
                         fMTransit = ComputeTimePos(riseset.Transit.EventTime);
                         TopTransitMrk.SetValue(Canvas.LeftProperty, fMTransit);
+                        TopTransitMrk.SetValue(OpacityProperty, 1.0);
 
                         if (riseset.Civil.EventTime != riseset.CivilTwilight.EventTime)
                         {
