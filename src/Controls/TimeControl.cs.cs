@@ -155,9 +155,11 @@ namespace BraveRel.Controls
 
             if( !tp.m_bSettingValue )
             {
-                // Both the old and new values are the current clock time, not the picker's time.
-                // Handlers should read Value to get the edited time.
-                RoutedPropertyChangedEventArgs<DateTime> args = new RoutedPropertyChangedEventArgs<DateTime>(DateTime.Now, DateTime.Now);
+                // The old value is the last time the control recorded; the new value is rebuilt
+                // from the current fields, which also records it for the next change.
+                DateTime dtOld = tp.m_dtValue;
+                DateTime dtNew = tp.Value;
+                RoutedPropertyChangedEventArgs<DateTime> args = new RoutedPropertyChangedEventArgs<DateTime>(dtOld, dtNew);
                 args.RoutedEvent = TimeControl.ValueChangedEvent;
                 tp.RaiseEvent(args);
             }
