@@ -16,6 +16,7 @@ namespace BraveRel.Controls
 		private object m_objCaller;
 		private ClockSettings m_cs;
 		private int m_nWeatherDocIndex = -1;
+		private static readonly object s_WeatherCacheLock = new object();
 
 		private BackgroundWorker m_WeatherWorker = new BackgroundWorker();
 		
@@ -73,44 +74,47 @@ namespace BraveRel.Controls
 				}
 				if (m_cs.City.WeatherLocation != null)
 				{
-					// Look in the weather cache for this location
-					m_nWeatherDocIndex = -1;
-					// The cache is keyed by clock settings ID, not by location, so two clocks in
-					// the same city each hold their own document.
-					for (int i = 0; i < App.g_AESpaceTimeData.WeatherConditions.Count; i++)
-					{
-						if (m_cs.ID == App.g_AESpaceTimeData.WeatherConditions[i].ClockSettings.ID)
-						{
-							m_nWeatherDocIndex = i;
-							break;
-						}
-					}
 					// The constructor performs the download synchronously, which is why this runs
 					// on the worker thread.
 					WeatherDocument weatherDoc =  new WeatherDocument(m_cs.City.WeatherLocation.APILocationCode);
 					weatherDoc.LastWeatherUpdate = DateTime.UtcNow;
 					weatherDoc.ClockSettings = m_cs;
 
-					// Up to eleven attempts 107 ms apart; a throwing add or replace is retried,
-					// and the first success exits the loop.
-					for (int n = 10; n >= 0; n--)
+					lock (s_WeatherCacheLock)
 					{
-						try
+						// Look in the weather cache for this location
+						m_nWeatherDocIndex = -1;
+						// The cache is keyed by clock settings ID, not by location, so two clocks in
+						// the same city each hold their own document.
+						for (int i = 0; i < App.g_AESpaceTimeData.WeatherConditions.Count; i++)
 						{
-							if (m_nWeatherDocIndex == -1)
+							if (m_cs.ID == App.g_AESpaceTimeData.WeatherConditions[i].ClockSettings.ID)
 							{
-								App.g_AESpaceTimeData.WeatherConditions.Add(weatherDoc);
-								m_nWeatherDocIndex = App.g_AESpaceTimeData.WeatherConditions.Count - 1;
+								m_nWeatherDocIndex = i;
+								break;
 							}
-							else
-								App.g_AESpaceTimeData.WeatherConditions[m_nWeatherDocIndex] = weatherDoc;
 						}
-						catch (Exception ex)
+						// Up to eleven attempts 107 ms apart; a throwing add or replace is retried,
+						// and the first success exits the loop.
+						for (int n = 10; n >= 0; n--)
 						{
-							System.Threading.Thread.Sleep(107);
-							continue;
+							try
+							{
+								if (m_nWeatherDocIndex == -1)
+								{
+									App.g_AESpaceTimeData.WeatherConditions.Add(weatherDoc);
+									m_nWeatherDocIndex = App.g_AESpaceTimeData.WeatherConditions.Count - 1;
+								}
+								else
+									App.g_AESpaceTimeData.WeatherConditions[m_nWeatherDocIndex] = weatherDoc;
+							}
+							catch (Exception ex)
+							{
+								System.Threading.Thread.Sleep(107);
+								continue;
+							}
+							break;
 						}
-						break;
 					}
 				}
 				else
