@@ -268,6 +268,7 @@ namespace BraveRel.Dialogs.AddCity {
                     }
                 }
                 this.lnkSelectWeatherLocation.IsEnabled = true;
+                this.m_weatherLocation = null;
                 this.lblWeatherLocation.Text = "Please select a weather location";
                 this.lblWeatherLocation.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(221, 0, 0));
             }
