@@ -2,8 +2,7 @@ namespace BraveRel.MapEngine
 {
     /// <summary>
     /// Builds a Grid of layered day and night images clipped along the day/night boundary and wraps
-    /// it in a VisualBrush. Each GetDayNightBrush call appends new layers to the same grid and
-    /// never clears it.
+    /// it in a VisualBrush. Each GetDayNightBrush call clears the grid and rebuilds its layers.
     /// </summary>
     internal class TimeShadeVisualBrush
     {
@@ -138,7 +137,7 @@ namespace BraveRel.MapEngine
         }
 
         /// <summary>
-        /// Tests whether the point at the computed midnight x, y 512, lies inside the shaded
+        /// Tests whether the point at the computed midnight x, y at half the height, lies inside the shaded
         /// polygon. If it does not, the polygon covers the daylight side and the day and night
         /// images must swap roles.
         /// </summary>
@@ -165,8 +164,8 @@ namespace BraveRel.MapEngine
                 alClipPoints1.Sort();
                 InsertEndPoints(ref alClipPoints1);
             }
-            // The y of 512 is half the default 1024 height, so this test assumes that height.
-            System.Windows.Point pt1 = new System.Windows.Point(ComputeMidnightXPosition(), 512);
+            // The y is half the height.
+            System.Windows.Point pt1 = new System.Windows.Point(ComputeMidnightXPosition(), m_fHeight / 2.0);
             System.Windows.Media.PathGeometry pg = CreateClipRegion(alClipPoints1);
             // The point is put through the region's zoom like the clip polygon.
             pt1 = pg.Transform.Transform(pt1);
@@ -203,9 +202,9 @@ namespace BraveRel.MapEngine
         }
 
         /// <summary>
-        /// Maps hours remaining until 24:00 UTC to x at 85 pixels per hour. For example, 18:30
-        /// gives 5.5 hours and x = 467.5. 24 hours times 85 is 2040, close to the 2048 default
-        /// width.
+        /// Maps hours remaining until 24:00 UTC to x at 85 pixels per hour for the 2048 default
+        /// width, scaled in proportion for other widths. For example, 18:30 gives 5.5 hours and
+        /// x = 467.5 at the default width.
         /// </summary>
         private double ComputeMidnightXPosition()
         {
@@ -214,7 +213,7 @@ namespace BraveRel.MapEngine
                 tmNow = (System.DateTime)App.g_ndtFreezeTime;
 
             double fXPos = 0.0;
-            double fDegPerPixel = 85.0;
+            double fDegPerPixel = 85.0 * m_fWidth / 2048.0;
 
             double fHour = tmNow.Hour + tmNow.Minute / 60.0;
             fHour = 24.0 - fHour;
@@ -264,6 +263,7 @@ namespace BraveRel.MapEngine
         public System.Windows.Media.VisualBrush GetDayNightBrush()
         {
             SetZoomRegion();
+            m_gridMain.Children.Clear();
             ComputeTerminator();
             System.Windows.Media.VisualBrush vb = new System.Windows.Media.VisualBrush(m_gridMain);
             return vb;
