@@ -92,9 +92,6 @@ namespace BraveRel.MapEngine
                 int BytesPerPixel = bmpDay.Format.BitsPerPixel / 8;
                 int nPixelWidth = bmpDay.PixelWidth;
                 int nPixelHeight = bmpDay.PixelHeight;
-                // Row length rounded up to a multiple of 4 bytes. For example, 1001 px at 3 bytes
-                // is 3003, which becomes 3004.
-                int nStride = (bmpDay.PixelWidth * bmpDay.Format.BitsPerPixel / 8 + 3) & ~3;
                 m_arByteDay = new byte[bmpDay.PixelWidth * bmpDay.PixelHeight * BytesPerPixel];
                 bmpDay.CopyPixels(m_arByteDay, bmpDay.PixelWidth * BytesPerPixel, 0);
                 BitmapSource bmpNight = new BitmapImage(new Uri(m_strNightFilePath));
@@ -126,7 +123,7 @@ namespace BraveRel.MapEngine
                             // Image row jj reads table row height-1-jj. With a height of 600,
                             // image row 0 uses entries 1198 and 1199.
                             int row = (nPixelHeight - jj - 1) * 2;
-                            int nLineAddress = nStride * jj;
+                            int nLineAddress = nPixelWidth * BytesPerPixel * jj;
                             int ii;
                             // Works from level 19 down to 1. Each level fills the gap between its
                             // own start edge and the next inner level's start edge.
