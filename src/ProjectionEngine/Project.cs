@@ -113,6 +113,8 @@ namespace BraveRel.ProjectionEngine
             if (n != -1)
             {
                 int nSpace = strDefinition.IndexOf(" ", n);
+                if (nSpace == -1)
+                    nSpace = strDefinition.Length;
                 if (nSpace != -1)
                 {
                     string strProjection = strDefinition.Substring(n + 6, nSpace - (n + 6));
