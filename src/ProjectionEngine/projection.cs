@@ -104,7 +104,7 @@ namespace BraveRel.ProjectionEngine
         }
         int pj_init()
         {
-            m_hashParameters.Add("ellps","WGS84");
+            m_hashParameters["ellps"]="WGS84";
             // WGS84 equatorial radius in metres; the unit-sphere formula output is multiplied by
             // it.
             m_a=6378137;
