@@ -265,11 +265,16 @@ namespace BraveRel.SpaceTime
                    
                     break;
             }
-            // Only "h:mm" gives a time. For example, "2:00" is 2 hours, while "8" has no colon and
-            // yields zero, the same as midnight.
+            // "h:mm" gives hours and minutes, and a bare hour gives whole hours. For example,
+            // "2:00" is 2 hours and "8" is 8 hours. Anything else yields zero, the same as midnight.
+            int nHours;
             if (arrTime.Length == 2)
             {
                 return new TimeSpan(int.Parse(arrTime[0]), int.Parse(arrTime[1]), 0);
+            }
+            else if (arrTime.Length == 1 && int.TryParse(arrTime[0], out nHours))
+            {
+                return new TimeSpan(nHours, 0, 0);
             }
             else
             {
