@@ -594,9 +594,8 @@ namespace BraveRel.SpaceTime
                     {
                         if (tzz.Status == "OK")
                         {
-                            // Add throws if two states map to the same zone. The catch then stops
-                            // the loop, leaving the zones added so far.
-                            this.Add(tzz.ZoneName, tzz);
+                            // Several states may map to the same zone, which is stored once.
+                            this[tzz.ZoneName] = tzz;
                         }
                     }
                 }
