@@ -226,7 +226,7 @@ namespace BraveRel
 
                     foreach (ClockSettings csSL in App.g_AESpaceTimeData.ClockSettings)
                     {
-                        if (csSL.GroupName == Settings.Default.SelectedClockGroupName)
+                        if ((csSL.LabelSettings != null) && (csSL.GroupName == Settings.Default.SelectedClockGroupName))
                         {
                             csSL.LabelSettings.SiteLabelStyleDisplayName = SelectedStyle.StyleDisplayName;
                         }
