@@ -28,6 +28,8 @@ namespace BraveRel.Tests
             TimeZoneRule eu = Rule("Oct", "lastSun", "1:00u", "0", 2025);
             Assert.Equal(new DateTime(2025, 10, 26, 1, 0, 0), eu.EventDate);
             Assert.Equal(RuleType.STD, eu.DSTorSTD);
+            // A bare hour, a form the rule data may use, is whole hours.
+            Assert.Equal(new DateTime(2025, 10, 26, 8, 0, 0), Rule("Oct", "lastSun", "8", "0", 2025).EventDate);
         }
 
         [Fact]
