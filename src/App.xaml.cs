@@ -53,9 +53,9 @@ namespace BraveRel
 					if (pKey != null) {
 						Microsoft.Win32.RegistryKey pKey2 = pKey.CreateSubKey("BraveRel3");
 						if (pKey2 != null) {
-							string strDecimalString = (string) pKey2.GetValue("SettingsPath");
-							if (strDecimalString != null) {
-								return strDecimalString;
+							string strSettingsPath = (string) pKey2.GetValue("SettingsPath");
+							if (strSettingsPath != null) {
+								return strSettingsPath;
 							}
 						}
 					}

@@ -24,12 +24,12 @@ namespace BraveRel {
 		private static void OnClockSettingsChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args) {
 			try {
 				CountdownSettings pCS = obj as CountdownSettings;
-				ClockSettings pCoordSpinner = (ClockSettings)args.NewValue;
-				if (pCoordSpinner != null) {
+				ClockSettings pNewSettings = (ClockSettings)args.NewValue;
+				if (pNewSettings != null) {
 					// Clearing the preview first makes the control see a real change even when the
 					// same instance comes back, so it redraws.
 					pCS.clockPreview.ClockSettings = null;
-					pCS.clockPreview.ClockSettings = pCoordSpinner;
+					pCS.clockPreview.ClockSettings = pNewSettings;
 					// The preview counts down once a second while the dialog is open.
 					if (pCS.m_timerPreview == null) {
 						pCS.m_timerPreview = new System.Windows.Threading.DispatcherTimer(TimeSpan.FromSeconds(1),
