@@ -189,17 +189,17 @@ namespace BraveRel
 		{
 			if (Tools.TimeZoneVersion.g_bWeatherUnlocked)
 			{
-				foreach (ClockSettings Settings in App.g_AESpaceTimeData.ClockSettings)
+				foreach (ClockSettings cs in App.g_AESpaceTimeData.ClockSettings)
 				{
-					WeatherDocument weatherDoc = App.g_AESpaceTimeData.GetWeatherConditionsByID(Settings.ID);
+					WeatherDocument weatherDoc = App.g_AESpaceTimeData.GetWeatherConditionsByID(cs.ID);
 					if (weatherDoc != null)
 					{
-						Settings.WeatherRequested = true;
+						cs.WeatherRequested = true;
 					}
-					else if (!Settings.WeatherRequested)
+					else if (!cs.WeatherRequested)
 					{
-						Settings.WeatherRequested = true;
-						new WeatherFetcher(this, Settings);
+						cs.WeatherRequested = true;
+						new WeatherFetcher(this, cs);
 					}
 				}
 			}
