@@ -7,7 +7,6 @@ using BraveRel.CommonDialogs.ColorDialog;
 using Microsoft.Win32;
 using BraveRel.CommonDialogs.Font;
 
-using YesOrNo = System.Windows.MessageBoxResult;
 
 namespace BraveRel
 {
