@@ -781,7 +781,7 @@ namespace BraveRel {
         /// </summary>
         private void AEWindow_MouseRightButtonDown (object sender, System.Windows.Input.MouseButtonEventArgs e) {
             // Read on the site canvas, so the zoom on it is undone and ScreenToGeo gets map coordinates.
-            m_ptRightClick = e.GetPosition ((IInputElement) m_MapControl.m_siteCanvas);
+            m_ptRightClick = e.GetPosition (m_MapControl.m_siteCanvas);
 
             MenuItem mi = GetMenuItemByTag (m_MapControl.ContextMenu.Items, "miHideMap");
 
@@ -1205,7 +1205,7 @@ namespace BraveRel {
 
                 // if the user has selected not to clip the desktop wallpaper, then 
                 if (Properties.Settings.Default.FitWallpaperToScreen) {
-                    dbAspect = (double) (renderVB.Width / renderVB.Height);
+                    dbAspect = renderVB.Width / renderVB.Height;
                 }
 
                 tempMapControl.DisplayLabels = false;

@@ -111,7 +111,7 @@ namespace BraveRel
             // map width show a 400-pixel piece of it at full size. For example, a map width of
             // 2000 gives 0.2. MapWidth must be set before the window is shown; at 0 the size
             // becomes infinite.
-            this.m_vbMap.Viewbox = new Rect(0.45, 0.1, 400.0 / (double)this.m_fMapWidth, 400.0 / (double)this.m_fMapWidth);
+            this.m_vbMap.Viewbox = new Rect(0.45, 0.1, 400.0 / this.m_fMapWidth, 400.0 / this.m_fMapWidth);
 
             // Scales the label to match the map, so it looks the same size as on the map. For
             // example, 2000 / 4000 gives 0.5. The application property must hold a boxed double,

@@ -426,13 +426,13 @@ namespace BraveRel
 		{
 			if (m_ptPrev.X == -1 && m_ptPrev.Y == -1)
 			{
-				m_ptPrev = Mouse.GetPosition(this as IInputElement);
+				m_ptPrev = Mouse.GetPosition(this);
 			}
 			else
 			{
 				// Need to move at least 50 pixels in either vertical or horizontal direction to exit the screen saver
-				if (Math.Abs(Mouse.GetPosition(this as IInputElement).X - m_ptPrev.X) > 50 ||
-					Math.Abs(Mouse.GetPosition(this as IInputElement).Y - m_ptPrev.Y) > 50)
+				if (Math.Abs(Mouse.GetPosition(this).X - m_ptPrev.X) > 50 ||
+					Math.Abs(Mouse.GetPosition(this).Y - m_ptPrev.Y) > 50)
 				{
                     System.Diagnostics.Trace.WriteLine("Enough movement detected in MouseMove, screen saver exiting");
 
