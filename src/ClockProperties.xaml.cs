@@ -1181,9 +1181,8 @@ namespace BraveRel {
                 cmbClockFaceStyle.SelectedIndex = -1;
                 if (clockPreview.ClockSettings.ClockType != BraveRel.Controls.ClockType.Analog)
                 {
-                    BraveRel.Controls.ClockSettings cs = new BraveRel.Controls.ClockSettings(BraveRel.App.g_AESpaceTimeData.DefaultClockSettings,
-                                            clockPreview.ClockSettings.City);
-                    this.clockPreview.ClockSettings = cs;                    
+                    this.clockPreview.ClockSettings = new BraveRel.Controls.ClockSettings(BraveRel.App.g_AESpaceTimeData.DefaultClockSettings,
+                                            clockPreview.ClockSettings.City);                    
                 }
                 clockPreview.Opacity = 0.0;
                 txtMsg.Opacity = 0.0;

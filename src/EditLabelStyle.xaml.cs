@@ -130,8 +130,7 @@ namespace BraveRel
             // A missing or unparsable projection setting leaves LatLong in place.
             try
             {
-                string strProjection = Properties.Settings.Default.MapProjection;
-                projection = (MapControl.MapProjection)Enum.Parse(typeof(MapControl.MapProjection), strProjection);
+                projection = (MapControl.MapProjection)Enum.Parse(typeof(MapControl.MapProjection), Properties.Settings.Default.MapProjection);
             }
             catch
             {

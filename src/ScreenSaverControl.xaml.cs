@@ -289,8 +289,7 @@ namespace BraveRel
 					case MapContentProjection.Globe:
 						mapControl.MapProjectionProperty = MapControl.MapProjection.Globe;
 						// Fixed clip in map-image coordinates; it insets the globe by 10 px.
-						RectangleGeometry rectg = new RectangleGeometry(new Rect(10, 10, 2028, 1004));
-						mapControl.Clip = rectg;
+						mapControl.Clip = new RectangleGeometry(new Rect(10, 10, 2028, 1004));
 						break;
 				}
 			}
