@@ -315,9 +315,9 @@ namespace BraveRel.Controls
 		{
 		}
 
-		public DigitalClockStyle(DigitalClockStyle acs)
+		public DigitalClockStyle(DigitalClockStyle dcs)
 		{
-			CopyClockStyle(acs);
+			CopyClockStyle(dcs);
 		}
 
 		/// <summary>

@@ -126,16 +126,16 @@ namespace BraveRel.Controls
 					contextMenu.Items.Add(new Separator());
 
 					// SetTo menu
-					MenuItem miAppSettings = new MenuItem();
-					miAppSettings.Header = "_Set to";
-					miAppSettings.Tag = new MenuTagInfo("Set", null);
-					contextMenu.Items.Add(miAppSettings);
+					MenuItem miSetTo = new MenuItem();
+					miSetTo.Header = "_Set to";
+					miSetTo.Tag = new MenuTagInfo("Set", null);
+					contextMenu.Items.Add(miSetTo);
 
 					//Load Groups
 					MenuItem miRoot = new MenuItem();
 					miRoot.Header = "Select clock from group";
 
-					miAppSettings.Items.Add(miRoot);								//Add root miRoot directly under miAppSettings
+					miSetTo.Items.Add(miRoot);								//Add root miRoot directly under miSetTo
 
 					// Clocks are grouped by matching GroupName. A clock whose GroupName is not in
 					// ClockGroupNames never shows in this menu.
@@ -166,10 +166,10 @@ namespace BraveRel.Controls
 					contextMenu.Items.Add(new Separator());
 
 					// SetTo menu
-					MenuItem miAppSettings = new MenuItem();
-					miAppSettings.Header = "_Set to";
-					miAppSettings.Tag = new MenuTagInfo("Set", null);
-					contextMenu.Items.Add(miAppSettings);
+					MenuItem miSetTo = new MenuItem();
+					miSetTo.Header = "_Set to";
+					miSetTo.Tag = new MenuTagInfo("Set", null);
+					contextMenu.Items.Add(miSetTo);
 
 					// Countdown Clocks in the app
 					for (int i = 0; i < App.g_AESpaceTimeData.CountdownSettings.Count; i++)
@@ -181,7 +181,7 @@ namespace BraveRel.Controls
 						miCC.Click += new RoutedEventHandler(miCountdownSelect_Click);
 						if (this.CornerSettings.CountdownClockSettingsID == csC.ID)
 							miCC.IsChecked = true;
-						miAppSettings.Items.Add(miCC);
+						miSetTo.Items.Add(miCC);
 					}
 				}
 			}

@@ -654,15 +654,15 @@ namespace BraveRel.Controls
 
             m_siteCanvas.RenderTransform = transformGroupCities;
 
-            ScaleTransform tsScaleTransform = new ScaleTransform(m_fZoomScale, m_fZoomScale);
-            tsScaleTransform.CenterX = 1024;
-            tsScaleTransform.CenterY = fHeight / 2;
+            ScaleTransform gridScaleTransform = new ScaleTransform(m_fZoomScale, m_fZoomScale);
+            gridScaleTransform.CenterX = 1024;
+            gridScaleTransform.CenterY = fHeight / 2;
 
-            TranslateTransform tsTranslateTransform = new TranslateTransform(m_fZoomTranslateX, m_fZoomTranslateY * fHeight / 1024);
+            TranslateTransform gridTranslateTransform = new TranslateTransform(m_fZoomTranslateX, m_fZoomTranslateY * fHeight / 1024);
 
             TransformGroup transformGroupLatLonGrid = new TransformGroup();
-            transformGroupLatLonGrid.Children.Add(tsScaleTransform);
-            transformGroupLatLonGrid.Children.Add(tsTranslateTransform);
+            transformGroupLatLonGrid.Children.Add(gridScaleTransform);
+            transformGroupLatLonGrid.Children.Add(gridTranslateTransform);
 
             gridLatLonGrid.RenderTransform = transformGroupLatLonGrid;
         }

@@ -138,7 +138,7 @@ namespace BraveRel.Controls
                 MoonCoverCanvas.SetValue(Canvas.TopProperty, (double)-2);
                 MoonCoverCanvas.SetValue(Canvas.LeftProperty, (double)-2);
 
-                string strError                         = "";
+                string strText                         = "";
                 string strQuarter                       = "quarter";
 
                 // Waxing, a first quarter more than the tolerance in the past reads as gibbous and
@@ -160,69 +160,69 @@ namespace BraveRel.Controls
                 // waning.
                 if (moonData.MoonPhase >= 1 - m_fMoonEventResolution)
                 {
-                    strError                            = "Current moon phase: Full";
+                    strText                            = "Current moon phase: Full";
                 }
                 else if (moonData.MoonPhase * 100 <= m_fMoonEventResolution && moonData.MoonPhase * 100 >= 0)
                 {
-                    strError = "Current moon phase: New";
+                    strText = "Current moon phase: New";
                 }
                 else if (moonData.FullMoon < astroTime.GetJulian())
                 {
                     // The percentage is floored, so 0.999 shows 99%.
-                    strError                            = "Current moon phase: Waning, " + strQuarter + ", " + System.Math.Floor(moonData.MoonPhase * 100) + "%";
+                    strText                            = "Current moon phase: Waning, " + strQuarter + ", " + System.Math.Floor(moonData.MoonPhase * 100) + "%";
                 }
                 else if (moonData.FullMoon >= (astroTime.GetJulian()))
                 {
-                    strError                            = "Current moon phase: Waxing, " + strQuarter + ", " + System.Math.Floor(moonData.MoonPhase * 100) + "%";
+                    strText                            = "Current moon phase: Waxing, " + strQuarter + ", " + System.Math.Floor(moonData.MoonPhase * 100) + "%";
                 }
 
-                sMoonPhase.Text                         = strError;
+                sMoonPhase.Text                         = strText;
 
                 // Age is in days; for example 5.75 days gives 5 days, 18 hours and 0 minutes.
                 int iMoonAgeDays                        = (int)moonData.MoonAge;
                 int iMoonAgeHours                       = (int)((moonData.MoonAge - iMoonAgeDays) * 24);
                 int iMoonAgeMinutes                     = (int)((moonData.MoonAge - iMoonAgeDays - (iMoonAgeHours / 24.0)) * 1440);
 
-                strError                                = "Moon age: " + iMoonAgeDays.ToString() + " days, " + iMoonAgeHours.ToString() + " hours, and " + iMoonAgeMinutes.ToString() + " minutes";
-                sMoonAge.Text                           = strError;
+                strText                                = "Moon age: " + iMoonAgeDays.ToString() + " days, " + iMoonAgeHours.ToString() + " hours, and " + iMoonAgeMinutes.ToString() + " minutes";
+                sMoonAge.Text                           = strText;
 
                 // Each event date shows as the long date, then " at ", then the short time in the
                 // current culture.
                 AstroTime moonEventTime = new AstroTime(moonData.LastNewMoon);
-                strError                                = "";
-                strError                                = moonEventTime.DT.ToLongDateString();
-                strError                                = strError + " at ";
-                strError                                = strError + moonEventTime.DT.ToString("t", System.Globalization.DateTimeFormatInfo.CurrentInfo);
+                strText                                = "";
+                strText                                = moonEventTime.DT.ToLongDateString();
+                strText                                = strText + " at ";
+                strText                                = strText + moonEventTime.DT.ToString("t", System.Globalization.DateTimeFormatInfo.CurrentInfo);
 
-                sLastNewMoon.Text                       = strError;
+                sLastNewMoon.Text                       = strText;
 
                 moonEventTime                           = new AstroTime(moonData.FirstQuarter);
-                strError                                = moonEventTime.DT.ToLongDateString();
-                strError                                = strError + " at ";
-                strError                                = strError + moonEventTime.DT.ToString("t", System.Globalization.DateTimeFormatInfo.CurrentInfo);
+                strText                                = moonEventTime.DT.ToLongDateString();
+                strText                                = strText + " at ";
+                strText                                = strText + moonEventTime.DT.ToString("t", System.Globalization.DateTimeFormatInfo.CurrentInfo);
 
-                sFirstQuarter.Text                      = strError;
+                sFirstQuarter.Text                      = strText;
 
                 moonEventTime                           = new AstroTime(moonData.FullMoon);
-                strError                                = moonEventTime.DT.ToLongDateString();
-                strError                                = strError + " at ";
-                strError                                = strError + moonEventTime.DT.ToString("t", System.Globalization.DateTimeFormatInfo.CurrentInfo);
+                strText                                = moonEventTime.DT.ToLongDateString();
+                strText                                = strText + " at ";
+                strText                                = strText + moonEventTime.DT.ToString("t", System.Globalization.DateTimeFormatInfo.CurrentInfo);
 
-                sFullMoon.Text                          = strError;
+                sFullMoon.Text                          = strText;
 
                 moonEventTime                           = new AstroTime(moonData.LastQuarter);
-                strError                                = moonEventTime.DT.ToLongDateString();
-                strError                                = strError + " at ";
-                strError                                = strError + moonEventTime.DT.ToString("t", System.Globalization.DateTimeFormatInfo.CurrentInfo);
+                strText                                = moonEventTime.DT.ToLongDateString();
+                strText                                = strText + " at ";
+                strText                                = strText + moonEventTime.DT.ToString("t", System.Globalization.DateTimeFormatInfo.CurrentInfo);
 
-                sLastQuarter.Text                       = strError;
+                sLastQuarter.Text                       = strText;
 
                 moonEventTime                           = new AstroTime(moonData.NextNewMoon);
-                strError                                = moonEventTime.DT.ToLongDateString();
-                strError                                = strError + " at ";
-                strError                                = strError + moonEventTime.DT.ToString("t", System.Globalization.DateTimeFormatInfo.CurrentInfo);
+                strText                                = moonEventTime.DT.ToLongDateString();
+                strText                                = strText + " at ";
+                strText                                = strText + moonEventTime.DT.ToString("t", System.Globalization.DateTimeFormatInfo.CurrentInfo);
 
-                sNextNewMoon.Text                       = strError;
+                sNextNewMoon.Text                       = strText;
 
             }
         }

@@ -370,17 +370,17 @@ namespace BraveRel.Controls
                                         double fNautTw,
                                         double fAstroTw)
         {
-            // f4min is the widest of the three twilight bands in pixels. It sets the width of the
+            // fMaxTwilight is the widest of the three twilight bands in pixels. It sets the width of the
             // dark-blue and pale fades beside the astronomical and sunrise/sunset stops.
-            double f4min = (fSunrise - fCivil);
+            double fMaxTwilight = (fSunrise - fCivil);
 
-            if (f4min < fCivil - fNaut)
+            if (fMaxTwilight < fCivil - fNaut)
             {
-                f4min = fCivil - fNaut;
+                fMaxTwilight = fCivil - fNaut;
             }
-            if (f4min < fNaut - fAstro)
+            if (fMaxTwilight < fNaut - fAstro)
             {
-                f4min = fNaut - fAstro;
+                fMaxTwilight = fNaut - fAstro;
             }
 
             // when we are not at the extreme tilt of the earth...
@@ -391,21 +391,21 @@ namespace BraveRel.Controls
 
                 ggsc.Add(new GradientStop(Color.FromRgb(0, 0, 0x40), 0.0));   // start dark blue
                 // Gradient offsets must lie in 0..1 and increase along the bar. A negative value,
-                // such as an early fAstro minus f4min, or an event that wraps past midnight, may
+                // such as an early fAstro minus fMaxTwilight, or an event that wraps past midnight, may
                 // draw out of order.
-                ggsc.Add(new GradientStop(Color.FromRgb(0, 0, 0x40), (fAstro - f4min) / m_nLogicalWidth)); // end dark blue
+                ggsc.Add(new GradientStop(Color.FromRgb(0, 0, 0x40), (fAstro - fMaxTwilight) / m_nLogicalWidth)); // end dark blue
                 ggsc.Add(new GradientStop(Color.FromRgb(0, 0, 0xA0), (fAstro) / m_nLogicalWidth));   // start light blue
                 ggsc.Add(new GradientStop(Color.FromRgb(0x8A, 0, 0), (fNaut) / m_nLogicalWidth));   // end light blue, start dark red
                 ggsc.Add(new GradientStop(Color.FromRgb(0xE2, 0x85, 0x1D), (fCivil) / m_nLogicalWidth));   // end dark red, start orange
                 ggsc.Add(new GradientStop(Color.FromRgb(0xF0, 0xF4, 0x35), (fSunrise) / m_nLogicalWidth));   // end orange, start yellow
-                ggsc.Add(new GradientStop(Color.FromRgb(0xEE, 0xEE, 0xCC), (fSunrise + f4min) / m_nLogicalWidth));    // end yellow, start white
+                ggsc.Add(new GradientStop(Color.FromRgb(0xEE, 0xEE, 0xCC), (fSunrise + fMaxTwilight) / m_nLogicalWidth));    // end yellow, start white
                 ggsc.Add(new GradientStop(Color.FromRgb(0xFF, 0xFF, 0xEE), (fTransit) / m_nLogicalWidth));    // transit(center of white)
-                ggsc.Add(new GradientStop(Color.FromRgb(0xEE, 0xEE, 0xCC), (fSunset - f4min) / m_nLogicalWidth));    // end white, start yellow
+                ggsc.Add(new GradientStop(Color.FromRgb(0xEE, 0xEE, 0xCC), (fSunset - fMaxTwilight) / m_nLogicalWidth));    // end white, start yellow
                 ggsc.Add(new GradientStop(Color.FromRgb(0xF0, 0xF4, 0x35), (fSunset) / m_nLogicalWidth));   // end yellow, start orange
                 ggsc.Add(new GradientStop(Color.FromRgb(0xE2, 0x85, 0x1D), (fCivilTw) / m_nLogicalWidth));   // end orange, start dark red
                 ggsc.Add(new GradientStop(Color.FromRgb(0x8A, 0, 0), (fNautTw) / m_nLogicalWidth));   // end dark red, start light blue
                 ggsc.Add(new GradientStop(Color.FromRgb(0, 0, 0xA0), (fAstroTw) / m_nLogicalWidth));   // end light blue, start dark blue
-                ggsc.Add(new GradientStop(Color.FromRgb(0, 0, 0x40), (fAstroTw + f4min) / m_nLogicalWidth));    // end dark blue, start dark blue
+                ggsc.Add(new GradientStop(Color.FromRgb(0, 0, 0x40), (fAstroTw + fMaxTwilight) / m_nLogicalWidth));    // end dark blue, start dark blue
                 ggsc.Add(new GradientStop(Color.FromRgb(0, 0, 0x40), 1.0));   // end dark blue, start dark blue
                 lgb.GradientStops = ggsc;
                 lgb2.GradientStops = ggsc;
@@ -422,8 +422,8 @@ namespace BraveRel.Controls
                 if (fSunrise != fSunset)
                 {
                     ggsc.Add(new GradientStop(Color.FromRgb(0xF0, 0xF4, 0x35), (fSunrise) / m_nLogicalWidth));   // end orange, start yellow
-                    ggsc.Add(new GradientStop(Color.FromRgb(0xEE, 0xEE, 0xCC), (fSunrise + f4min) / m_nLogicalWidth));    // end yellow, start white
-                    ggsc.Add(new GradientStop(Color.FromRgb(0xEE, 0xEE, 0xCC), (fSunset - f4min) / m_nLogicalWidth));    // end white, start yellow
+                    ggsc.Add(new GradientStop(Color.FromRgb(0xEE, 0xEE, 0xCC), (fSunrise + fMaxTwilight) / m_nLogicalWidth));    // end yellow, start white
+                    ggsc.Add(new GradientStop(Color.FromRgb(0xEE, 0xEE, 0xCC), (fSunset - fMaxTwilight) / m_nLogicalWidth));    // end white, start yellow
                     ggsc.Add(new GradientStop(Color.FromRgb(0xF0, 0xF4, 0x35), (fSunset) / m_nLogicalWidth));   // end yellow, start orange
                     colorEndLight = Color.FromRgb(0xF0, 0xF4, 0x35);  // end yellow
                 }
@@ -981,9 +981,9 @@ namespace BraveRel.Controls
             }
             // Mark the current time NOW on the top row.
             
-            DateTime utcTime = DateTime.UtcNow + TimeBarClock.City.CurrentGMTOffset;
+            DateTime dtLocal = DateTime.UtcNow + TimeBarClock.City.CurrentGMTOffset;
             
-            TopNowMrk.SetValue(Canvas.LeftProperty, ComputeTimePos(utcTime));
+            TopNowMrk.SetValue(Canvas.LeftProperty, ComputeTimePos(dtLocal));
         }
 
         /// <summary>

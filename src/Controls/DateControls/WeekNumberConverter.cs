@@ -47,7 +47,7 @@ namespace BraveRel.Controls.DateControls
                 // The ConverterParameter must be an integer string, for example "0" to "6". It is
                 // parsed invariantly, so the markup reads the same under every culture. A null or
                 // non-numeric parameter throws here.
-                var offset = Int32.Parse((String)parameter, CultureInfo.InvariantCulture);
+                var row = Int32.Parse((String)parameter, CultureInfo.InvariantCulture);
                 var monthsStart = new DateTime(date.Year, date.Month, 1);
                 // One second before the next month's first day. For example, March 2024 spans
                 // 2024-03-01 00:00:00 to 2024-03-31 23:59:59.
@@ -60,7 +60,7 @@ namespace BraveRel.Controls.DateControls
                     date.Month,
                     dayOfWeek,
                     culture.DateTimeFormat.CalendarWeekRule,
-                    offset,
+                    row,
                     monthsStart,
                     monthsEnd);
 
