@@ -369,7 +369,7 @@ namespace BraveRel.Controls
                 // At or below zero the value is clamped to zero, and CountdownComplete is raised
                 // once until ClearEventComplete resets the flag. While App.g_ndtFreezeTime has a
                 // value, negative spans are stored unclamped and no event is raised.
-                TimeSpan timeSpan = (TimeSpan)value;
+                TimeSpan timeSpan = value;
                 if (timeSpan.TotalSeconds <= 0 && !App.g_ndtFreezeTime.HasValue)
                 {
                     if (!m_bCountdownCompleteEventRaised)

@@ -83,10 +83,10 @@ namespace BraveRel.Controls
                 switch (m_ClockType)
                 {
                     case ClockType.Analog:
-                        m_clockStyle = (ClockStyleBase)new AnalogClockStyle();
+                        m_clockStyle = new AnalogClockStyle();
                         break;
                     case ClockType.Digital:
-                        m_clockStyle = (ClockStyleBase)new DigitalClockStyle();
+                        m_clockStyle = new DigitalClockStyle();
                         break;
                 }
             }

@@ -57,7 +57,7 @@ namespace BraveRel.Controls
 
         public static readonly DependencyProperty DateTimeProperty =
             DependencyProperty.Register("DateTime", typeof(DateTime), typeof(CurrentConditionsControl),
-            new UIPropertyMetadata((DateTime) DateTime.UtcNow));
+            new UIPropertyMetadata(DateTime.UtcNow));
         public DateTime DateTime
         {
             get { return (DateTime)GetValue(DateTimeProperty); }

@@ -192,7 +192,7 @@ namespace BraveRel.Controls
         }
         public static readonly DependencyProperty MoreInformationClockProperty =
                 DependencyProperty.Register("MoreInformationClock", typeof(ClockSettings), typeof(MapControl),
-                                            new FrameworkPropertyMetadata((System.Object)null, //default clock settings is null
+                                            new FrameworkPropertyMetadata(null, //default clock settings is null
                                                 FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(OnMoreInfoClockChanged)));
 
         /// <summary>
@@ -282,7 +282,7 @@ namespace BraveRel.Controls
         }
         public static readonly DependencyProperty WeatherClockProperty =
                 DependencyProperty.Register("WeatherClock", typeof(ClockSettings), typeof(MapControl),
-                                            new FrameworkPropertyMetadata((System.Object)null, //default clock settings is null
+                                            new FrameworkPropertyMetadata(null, //default clock settings is null
                                                 FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(OnWeatherClockChanged)));
 
         /// <summary>
@@ -734,14 +734,14 @@ namespace BraveRel.Controls
         /// </summary>
         private Guid GetValidClockSettingsID(Guid csID)
         {
-            ClockSettings newCS = (ClockSettings)App.g_AESpaceTimeData.GetClockSettingsByID(csID);
+            ClockSettings newCS = App.g_AESpaceTimeData.GetClockSettingsByID(csID);
 
             if (newCS != null)
                 return newCS.ID;
             else
             {
                 if (App.g_AESpaceTimeData.ClockSettings.Count > 0)
-                    return ((ClockSettings)App.g_AESpaceTimeData.ClockSettings[0]).ID;
+                    return App.g_AESpaceTimeData.ClockSettings[0].ID;
                 else
                     return Guid.Empty;
             }

@@ -804,10 +804,10 @@ namespace BraveRel.Controls
             // The desired size adds the symbol and the text in both directions, giving a box that
             // holds them corner to corner.
             if( m_tbSubText != null )
-                return new Size((double)gridSymbol.DesiredSize.Width + m_rectTextBounds.Width,
+                return new Size(gridSymbol.DesiredSize.Width + m_rectTextBounds.Width,
                                 gridSymbol.DesiredSize.Height + m_rectTextBounds.Height);
             else
-                return new Size((double)gridSymbol.DesiredSize.Width + cpContent.DesiredSize.Width,
+                return new Size(gridSymbol.DesiredSize.Width + cpContent.DesiredSize.Width,
                                 gridSymbol.DesiredSize.Height + cpContent.DesiredSize.Height);
         }
 

@@ -765,7 +765,7 @@ namespace BraveRel.Controls
             }
             else
             {
-                fWidth = ((double)TimeDif.TotalMinutes) / 1440.0 * m_nLogicalWidth;
+                fWidth = TimeDif.TotalMinutes / 1440.0 * m_nLogicalWidth;
             }
             AstroTime astrot = new AstroTime(TimeBarBottomClock.City, dtNow);
             RiseSet riseset = new RiseSet(astrot);

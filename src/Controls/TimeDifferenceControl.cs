@@ -152,7 +152,7 @@ namespace BraveRel.Controls
             if (Properties.Settings.Default.DistanceUnits.StartsWith("M"))
             {
                 // 1.609344 km per mile, so 100 km shows as "62.14 miles".
-                distanceFromUnit = ((Double)(distance / 1.609344)).ToString("f2");
+                distanceFromUnit = (distance / 1.609344).ToString("f2");
                 distanceFromUnit += " miles";
             }
             else

@@ -18,7 +18,7 @@ namespace BraveRel.Controls
         public static readonly DependencyProperty WindSpeedProperty
             = DependencyProperty.Register("WindSpeed", typeof(Int32),
                     typeof(WindGuageControl),
-                    new FrameworkPropertyMetadata((Int32)0,
+                    new FrameworkPropertyMetadata(0,
                         FrameworkPropertyMetadataOptions.AffectsArrange,
                         OnWindSpeedChanged));
 
