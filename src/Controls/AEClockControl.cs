@@ -673,7 +673,7 @@ namespace BraveRel.Controls
             {
                 ClockSettings.WeatherRequested = true;
 
-                WeatherFetcher fetcher = new WeatherFetcher(this, ClockSettings);
+                new WeatherFetcher(this, ClockSettings);
             }
         }
     }

@@ -231,8 +231,7 @@ namespace BraveRel.Controls
             }
             else if (City.gstrCitySortKey == "Latitude")
             {
-                double dhere = this.City.Latitude;
-                return dhere.CompareTo(csHere.City.Latitude);
+                return this.City.Latitude.CompareTo(csHere.City.Latitude);
             }
             else if (City.gstrCitySortKey == "Longitude")
             {

@@ -73,10 +73,9 @@ namespace BraveRel.Controls
                     // Weather counts as stale once UtcNow passes LastWeatherUpdate plus
                     // g_nWeatherUpdateSeconds; e.g. updated at 10:00 with 1800 seconds, it fades
                     // after 10:30. LastWeatherUpdate must therefore be UTC.
-                    DateTime now = DateTime.UtcNow;
                     if (
                         WeatherConditions == null ||
-                        now.Ticks >
+                        DateTime.UtcNow.Ticks >
                         (WeatherConditions.LastWeatherUpdate + TimeSpan.FromSeconds(BraveRel.SpaceTime.SpaceTimeManager.g_nWeatherUpdateSeconds)).Ticks
                         )
                         FadeOutCurrentConditions();

@@ -117,20 +117,14 @@ namespace BraveRel.Controls
 
             if (cs != null && cs.ClockType == ClockType.Analog)
             {
-                Style returnStyle;
                 // ClockStyle must be an AnalogClockStyle when ClockType is Analog, or the cast
                 // throws. FindResource throws when no resource has that name.
-                returnStyle = (Style)Application.Current.FindResource(((AnalogClockStyle)(cs.ClockStyle)).ClockFaceDecoratorName); ;
-
-                return returnStyle;
+                return (Style)Application.Current.FindResource(((AnalogClockStyle)(cs.ClockStyle)).ClockFaceDecoratorName);
             }
             else if (cs != null && cs.ClockType == ClockType.Digital)
             {
-                Style returnStyle;
                 // ClockStyle must be a DigitalClockStyle here, for the same reason.
-                returnStyle = (Style)Application.Current.FindResource(((DigitalClockStyle)(cs.ClockStyle)).ClockFaceDecoratorName);
-
-                return returnStyle;
+                return (Style)Application.Current.FindResource(((DigitalClockStyle)(cs.ClockStyle)).ClockFaceDecoratorName);
             }
            
 

@@ -818,8 +818,7 @@ namespace BraveRel.Controls
         {
             // Compute Map Extents
             m_rectScreenExtents.Width = m_fImageWidth;
-            double fScreenHeight = m_rectScreenExtents.Width / (double)GetValue(MapControl.MapAspectRatioProperty);
-            m_rectScreenExtents.Height = fScreenHeight;
+            m_rectScreenExtents.Height = m_rectScreenExtents.Width / (double)GetValue(MapControl.MapAspectRatioProperty);
         }
 
         public void GeoToScreen(Point pfIn, ref Point pfOut)

@@ -484,12 +484,10 @@ namespace BraveRel.Controls
 						}
 						// Template and style resources are looked up only for clock labels.
 						// FindResource throws if either name is missing.
-						ControlTemplate ct = (ControlTemplate)
+						slb.SiteLabelSymbolTemplate = (ControlTemplate)
 						  FindResource(slb.MasterStyle.SymbolTemplateName);
-						slb.SiteLabelSymbolTemplate = ct;
-						Style st = (Style)
+						slb.Style = (Style)
 						  FindResource(slb.MasterStyle.ButtonTemplateName);
-						slb.Style = st;
 						double x = 0;
 						double y = 0;
 						map.GeoToScreen(clockSettings.LabelSettings.Longitude,
@@ -650,9 +648,8 @@ namespace BraveRel.Controls
 			{
 				if (slb.SiteLabelSettings.LabelID != slbCurrent.SiteLabelSettings.LabelID)
 				{
-					Rect rectIcon = slb.IconBounds;
 					Rect rectIconDevice = new Rect(
-						rectIcon.Left + slb.LogicalX,
+						slb.IconBounds.Left + slb.LogicalX,
 						slb.IconBounds.Top + slb.LogicalY,
 						slb.IconBounds.Width,
 						slb.IconBounds.Height);
@@ -663,9 +660,8 @@ namespace BraveRel.Controls
 						return slbCurrent.Overlaps = true;
 					}
 
-					Rect rectText = slb.TextBounds;
 					Rect rectTextDevice = new Rect(
-						rectText.Left + slb.LogicalX,
+						slb.TextBounds.Left + slb.LogicalX,
 						slb.TextBounds.Top + slb.LogicalY,
 						slb.TextBounds.Width,
 						slb.TextBounds.Height);

@@ -500,20 +500,17 @@ namespace BraveRel.Controls
                 // this style also see.
                 ss.ZoomFactor = this.ZoomFactor;
 
-                ControlTemplate newTemplate = (ControlTemplate)FindResource(ss.SymbolTemplateName);
-                SiteLabelSymbolTemplate = newTemplate;
+                SiteLabelSymbolTemplate = (ControlTemplate)FindResource(ss.SymbolTemplateName);
 
                 if ((bool)GetValue(SymbolOnlyProperty) == false)
                 {
-                    Style newButtonStyle = (Style)FindResource(ss.ButtonTemplateName);
-                    this.Style = newButtonStyle;
+                    this.Style = (Style)FindResource(ss.ButtonTemplateName);
                 }
                 else
                 {
                     // Symbol-only labels use a style resource named after the button template with
                     // "Symbol" appended. For example, "Pin" becomes "PinSymbol".
-                    Style newButtonStyle = (Style)FindResource(ss.ButtonTemplateName + "Symbol");
-                    this.Style = newButtonStyle;
+                    this.Style = (Style)FindResource(ss.ButtonTemplateName + "Symbol");
                 }
 
                 this.FontFamily = new FontFamily(ss.FontFamily);

@@ -992,10 +992,7 @@ namespace BraveRel.Controls
         /// </summary>
         protected virtual void SetTopNowMarker(DateTime dt)
         {
-            double fLeft;
-            DateTime localTime = dt;
-            fLeft = ComputeTimePos(localTime);
-            TopNowMrk.SetValue(Canvas.LeftProperty, fLeft);
+            TopNowMrk.SetValue(Canvas.LeftProperty, ComputeTimePos(dt));
         }
 
     }
