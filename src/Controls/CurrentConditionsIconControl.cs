@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace BraveRel.Controls
 {
     /// <summary>
-    /// Look-free control; its template comes from the default style keyed on this type.
+    /// Lookless control; its template comes from the default style keyed on this type.
     /// </summary>
     public class CurrentConditionsIconControl : Control
     {

@@ -800,9 +800,8 @@ namespace BraveRel.Controls
             m_siteCanvas.ClockSettings = null;
             m_siteCanvas.SiteLabelSettingsArray = null;
             m_siteCanvas.MapBaseObject = m_ScreenMapBase;
-            // 3.0 matches the m_fZoomScale used by every zoom region.
             if (m_MapZoom != MapZoom.ZoomGlobe)
-                m_siteCanvas.ZoomFactor = 3.0;
+                m_siteCanvas.ZoomFactor = m_fZoomScale;
             else
                 m_siteCanvas.ZoomFactor = 1.0;
 
