@@ -39,7 +39,7 @@ namespace BraveRel.MapEngine
             get => m_strStatus;
         }
 
-        double m_bsgtimeoffset = -0.005;
+        double m_fJulianOffset = -0.005;
 
         private MapBase m_MapBase;
 
@@ -213,11 +213,11 @@ namespace BraveRel.MapEngine
                 tmNow = (System.DateTime)App.g_ndtFreezeTime;
 
             double fXPos = 0.0;
-            double fDegPerPixel = 85.0 * m_fWidth / 2048.0;
+            double fPixelsPerHour = 85.0 * m_fWidth / 2048.0;
 
             double fHour = tmNow.Hour + tmNow.Minute / 60.0;
             fHour = 24.0 - fHour;
-            fXPos += fDegPerPixel * fHour;
+            fXPos += fPixelsPerHour * fHour;
             return fXPos;
         }
         /// <summary>
@@ -439,8 +439,8 @@ namespace BraveRel.MapEngine
             {
                 at.DT = m_dtFreezeTime;
             }
-            // m_bsgtimeoffset shifts the Julian date by -0.005 days, about 7.2 minutes.
-            double jd = at.GetJulian() + m_bsgtimeoffset;
+            // m_fJulianOffset shifts the Julian date by -0.005 days, about 7.2 minutes.
+            double jd = at.GetJulian() + m_fJulianOffset;
             double ra = 0.0;
             double dec = 0.0;
             double rv = 0.0;

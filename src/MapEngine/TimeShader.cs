@@ -56,7 +56,7 @@ namespace BraveRel.MapEngine
         /// Added to the Julian date before the sun position is computed. -0.005 days is 7.2 minutes
         /// earlier.
         /// </summary>
-        double m_bsgtimeoffset = -0.005;
+        double m_fJulianOffset = -0.005;
         string m_strDayFilePath = "";
         string m_strNightFilePath = "";
         string m_strStatus = "OK";
@@ -169,19 +169,19 @@ namespace BraveRel.MapEngine
                             }
                             // The loop leaves ii at 0, so the area inside the innermost curve gets
                             // level 0, which is pure night.
-                            int L1x1 = pStartStop[0, row];
-                            int L1x2 = pStartStop[0, row + 1];
+                            int nNightStart = pStartStop[0, row];
+                            int nNightStop = pStartStop[0, row + 1];
                             // A start of -1 at level 0 marks a row lying entirely past the
                             // boundary, so the whole row goes dark.
-                            if (L1x1 == -1)
+                            if (nNightStart == -1)
                                 shadeportion(0, nPixelWidth, nLineAddress, ii, BytesPerPixel);
-                            if (L1x1 > L1x2)
+                            if (nNightStart > nNightStop)
                             {
-                                shadeportion(L1x1, nPixelWidth, nLineAddress, ii, BytesPerPixel);
-                                shadeportion(0, L1x2, nLineAddress, ii, BytesPerPixel);
+                                shadeportion(nNightStart, nPixelWidth, nLineAddress, ii, BytesPerPixel);
+                                shadeportion(0, nNightStop, nLineAddress, ii, BytesPerPixel);
                             }
-                            if (L1x1 < L1x2)
-                                shadeportion(L1x1, L1x2, nLineAddress, ii, BytesPerPixel);
+                            if (nNightStart < nNightStop)
+                                shadeportion(nNightStart, nNightStop, nLineAddress, ii, BytesPerPixel);
 
                             // Second pass: fills each band on the stop-edge side, between level
                             // ii-1's stop and level ii's stop.
@@ -272,22 +272,22 @@ namespace BraveRel.MapEngine
             AstroTime astro = new AstroTime(DateTime.UtcNow);
             if (m_bFrozen)
                 astro.DT = m_dtFreezeTime;
-            double d = astro.GetJulian() + m_bsgtimeoffset;
+            double d = astro.GetJulian() + m_fJulianOffset;
             
             double RightAscension = 0, Declination = 0, RadiusVector = 0, Longitude = 0;
             sunpos(d, false, ref RightAscension, ref Declination, ref RadiusVector, ref Longitude);
 
             // Convert Right Ascension to Greenwich hour angle in degrees
-            double raDegreesTest = RightAscension - gmst(d) * 15;
+            double fGHADegrees = RightAscension - gmst(d) * 15;
             // Brings the hour angle into the range -180 to 180 degrees.
-            if (raDegreesTest > 180.0)
-                raDegreesTest = -(360 - raDegreesTest);
-            else if (raDegreesTest < -180)
-                raDegreesTest += 360;
+            if (fGHADegrees > 180.0)
+                fGHADegrees = -(360 - fGHADegrees);
+            else if (fGHADegrees < -180)
+                fGHADegrees += 360;
 
             double Declination2 = Declination;
             double DecRad = -Declination2 * ProjUtil.DEG_TO_RAD;
-            double GHA = raDegreesTest * ProjUtil.DEG_TO_RAD;
+            double GHA = fGHADegrees * ProjUtil.DEG_TO_RAD;
             double costheta = Math.Cos(theta);
             double sintheta = -Math.Sin(theta);
             double cosdec = Math.Cos(DecRad);

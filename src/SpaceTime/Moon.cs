@@ -381,7 +381,7 @@ namespace BraveRel.SpaceTime
 
             // Misc variables
             double y, x, RA, DEC;
-            double ml_new;
+            double MoonPar;
 
             double foutretval = default(double);
 
@@ -449,7 +449,7 @@ namespace BraveRel.SpaceTime
             MoonDist = this.msmax * (1 - this.mecc * this.mecc) / (1 + this.mecc * Math.Cos(ProjectionEngine.ProjUtil.DEG_TO_RAD * (mEc + MmP)));
             MoonDFrac = MoonDist / this.msmax;
             MoonAng = this.mangsiz / MoonDFrac;
-            ml_new = this.mparallax / MoonDFrac;
+            MoonPar = this.mparallax / MoonDFrac;
 
             // Pass all the elements back up.
             md.MoonPhase = MoonPhase;
@@ -477,11 +477,11 @@ namespace BraveRel.SpaceTime
         public ArrayList ComputeMoonTerminator(int nWidth, int nCenter, int nRadius, double fPhase)
         {
             int nCenterX = 0;
-            int nCenterU;
+            int nLeftX;
             ArrayList alLeft = new ArrayList();
             ArrayList alRight = new ArrayList();
             double fRadius = nRadius;
-            double fCenterL;
+            double fHalfWidth;
             double fK;
 
             // Too little is lit to draw, so the method returns null. Callers must handle null as
@@ -499,30 +499,30 @@ namespace BraveRel.SpaceTime
             fK = Math.Cos(2 * ProjectionEngine.ProjUtil.PI * fPhase);
             for (int i = 0; i < nRadius; i++)
             {
-                fCenterL = fRadius * Math.Cos(Math.Asin(i / fRadius));
+                fHalfWidth = fRadius * Math.Cos(Math.Asin(i / fRadius));
                 if (fPhase < .5)
                 {
-                    nCenterX = (int)(nCenter + fCenterL);
-                    nCenterU = (int)(nCenter + fK * fCenterL);
+                    nCenterX = (int)(nCenter + fHalfWidth);
+                    nLeftX = (int)(nCenter + fK * fHalfWidth);
                 }
                 else
                 {
-                    nCenterU = (int)(nCenter - fCenterL);
+                    nLeftX = (int)(nCenter - fHalfWidth);
                     // A column of exactly 0 is nudged to 1 so that the row still passes the > 0
                     // test below.
-                    if (nCenterU == 0)
+                    if (nLeftX == 0)
                     {
-                        nCenterU++;
+                        nLeftX++;
                     }
 
-                    nCenterX = (int)(nCenter - fK * fCenterL);
+                    nCenterX = (int)(nCenter - fK * fHalfWidth);
                 }
 
                 // Rows whose left column falls to 0 or below are dropped from both sides, which
                 // keeps the two lists the same length.
-                if (nCenterU > 0)
+                if (nLeftX > 0)
                 {
-                    alLeft.Add(new Point(nCenterU, nRadius + i));
+                    alLeft.Add(new Point(nLeftX, nRadius + i));
                     alRight.Add(new Point((nWidth - nCenterX), nRadius + i));
                 }
             }

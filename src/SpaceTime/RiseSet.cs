@@ -496,15 +496,15 @@ namespace BraveRel.SpaceTime
 			double dblT0UTCJ2000 = at.GetJ2000();	//	Properly formatted J2000 date and hour value
 
 			double dblUtcOffset = at.GetUtcOffset();
-			// The offset is converted from minutes to days, and line 489 then divides by 36525 to
+			// The offset is converted from minutes to days, and the line below divides by 36525 to
 			// get centuries.
 			dblUtcOffset /= 60.0;
 			dblUtcOffset /= 24.0;
 
-			double dblT____0 = (dblT0UTCJ2000 - dblUtcOffset / 36525.0);
+			double dblT0Local = (dblT0UTCJ2000 - dblUtcOffset / 36525.0);
 			double dblDeltaTMSE = ApproxDeltaT(dblT0UTCJ2000);	//	This is a legacy model
 			// ΔT is in seconds and is converted to centuries for the dynamical-time argument.
-			double dblT = dblT____0 + (dblDeltaTMSE * ProjUtil.secToT);
+			double dblT = dblT0Local + (dblDeltaTMSE * ProjUtil.secToT);
 
 			double dblHObl = Obliquity(dblT);
 
@@ -580,7 +580,7 @@ namespace BraveRel.SpaceTime
 
 			// Longitude is negated to match CalculateRiseSet, which subtracts Lon from sidereal
 			// time. Both angles are passed in radians.
-			CalculateRiseSet(dblT____0, dblDeltaTMSE, RA[0], Decl[0], RA[1], Decl[1], RA[2], Decl[2], Height0, endIndex, -at.Lon * ProjUtil.DEG_TO_RAD, at.Lat * ProjUtil.DEG_TO_RAD, ref dblRise, ref dblTransit, ref dblSetting, ref nFlags);
+			CalculateRiseSet(dblT0Local, dblDeltaTMSE, RA[0], Decl[0], RA[1], Decl[1], RA[2], Decl[2], Height0, endIndex, -at.Lon * ProjUtil.DEG_TO_RAD, at.Lat * ProjUtil.DEG_TO_RAD, ref dblRise, ref dblTransit, ref dblSetting, ref nFlags);
 
 			// A negative rise or transit hour skips the rest of that altitude. A negative setting
 			// hour returns from the whole method, so the remaining altitudes are left unset.
@@ -955,13 +955,13 @@ namespace BraveRel.SpaceTime
 				double K = (Math.Sin(Height0[i]) - Math.Sin(Lat) * Math.Sin(Decl2)) / (Math.Cos(Lat) * Math.Cos(Decl2));
 				m[0] = normalize(m[0], 0.0, 1.0);
 
-				double Deg;		//	Don't initialize this
+				double dblH0;		//	Don't initialize this
 
 				if (Math.Abs(K) <= 1.0)
 				{
-					Deg = Math.Acos(K);
-					m[1] = m[0] - Deg / ProjUtil.TWOPI;
-					m[2] = m[0] + Deg / ProjUtil.TWOPI;
+					dblH0 = Math.Acos(K);
+					m[1] = m[0] - dblH0 / ProjUtil.TWOPI;
+					m[2] = m[0] + dblH0 / ProjUtil.TWOPI;
 				}
 				else if (K < -1.0)
 				{
@@ -1002,15 +1002,15 @@ namespace BraveRel.SpaceTime
 					// The sidereal time advances 360.985647° per day, where m[j] is a fraction of
 					// a day.
 					double sidtime = S0 + 360.985647 * ProjUtil.DEG_TO_RAD * m[j];
-					double dblDaysSince2000 = m[j] + DeltaT / 86400.0;
+					double dblN = m[j] + DeltaT / 86400.0;
 
-					double RA = Interpol3(RA1, RA2, RA3, dblDaysSince2000);
+					double RA = Interpol3(RA1, RA2, RA3, dblN);
 
 					// Transit (j == 0) needs only the hour angle, not the declination.
 					double decl = 0.0;
 					if (j != 0)
 					{
-						decl = Interpol3(Decl1, Decl2, Decl3, dblDaysSince2000);
+						decl = Interpol3(Decl1, Decl2, Decl3, dblN);
 					}
 
 					double hour = PlanetaryUtil.modpi(sidtime - Lon - RA);

@@ -259,8 +259,8 @@ namespace BraveRel.SpaceTime
         /// </summary>
         private void RecordChartEvent(ref ArrayList alSunEvents, SolarEvents se, int nDay, RiseSet rs, RiseSetInfo rsRise, RiseSetInfo rsSet, float fStart, float fStop, int nOrder)
         {
-            int x = GStopToPos(fStart);
-            int xx = GStopToPos(fStop);
+            int nTop = GStopToPos(fStart);
+            int nBottom = GStopToPos(fStop);
             
             // When the rise and set times are equal and the sun is not always up, no rectangle is
             // recorded for the band.
@@ -275,16 +275,16 @@ namespace BraveRel.SpaceTime
                     ceaLate.Order = nOrder;
                     ceaLate.ChartEventDesc = GetEventDescription(se, true);
                     ceaLate.Event = rsSet.EventTime;
-                    // (xx - x) / 2 is integer division, so an odd height loses one pixel. For
+                    // (nBottom - nTop) / 2 is integer division, so an odd height loses one pixel. For
                     // example, a height of 101 gives two halves of 50.
-                    ceaLate.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+x, DayWidth, (double)((xx - x) / 2));
+                    ceaLate.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+nTop, DayWidth, (double)((nBottom - nTop) / 2));
                     alSunEvents.Add(ceaLate);
 
                     ChartEventArgs ceaEarly = new ChartEventArgs();
                     ceaEarly.Order = nOrder;
                     ceaEarly.ChartEventDesc = GetEventDescription(se, false);
                     ceaEarly.Event = rsRise.EventTime;
-                    ceaEarly.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+x + (xx - x) / 2, DayWidth, (double)((xx - x) / 2));
+                    ceaEarly.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+nTop + (nBottom - nTop) / 2, DayWidth, (double)((nBottom - nTop) / 2));
                     alSunEvents.Add(ceaEarly);
 
                 }
@@ -300,7 +300,7 @@ namespace BraveRel.SpaceTime
                         Transit.Event = rs.Transit.EventTime;            
                         Transit.ChartEventSpanDesc = "Daylight";
                         Transit.EventSpan = rs.DaylightDuration;
-                        Transit.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+x, DayWidth, (double)(xx - x));
+                        Transit.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+nTop, DayWidth, (double)(nBottom - nTop));
                         alSunEvents.Add(Transit);
                     }
                     else
@@ -309,14 +309,14 @@ namespace BraveRel.SpaceTime
                         ceaEarly.Order = nOrder;
                         ceaEarly.ChartEventDesc = GetEventDescription(se, false);
                         ceaEarly.Event = rsRise.EventTime;
-                        ceaEarly.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+x, DayWidth, (double)((xx - x) / 2));
+                        ceaEarly.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+nTop, DayWidth, (double)((nBottom - nTop) / 2));
                         alSunEvents.Add(ceaEarly);
 
                         ChartEventArgs ceaLate = new ChartEventArgs();
                         ceaLate.Order = nOrder;
                         ceaLate.ChartEventDesc = GetEventDescription(se, true);
                         ceaLate.Event = rsSet.EventTime;
-                        ceaLate.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+x + (xx - x) / 2, DayWidth, (double)((xx - x) / 2));
+                        ceaLate.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+nTop + (nBottom - nTop) / 2, DayWidth, (double)((nBottom - nTop) / 2));
                         alSunEvents.Add(ceaLate);
                     }
                 }
@@ -333,7 +333,7 @@ namespace BraveRel.SpaceTime
                     Transit.Event = rs.Transit.EventTime;            
                     Transit.ChartEventSpanDesc = "Daylight";
                     Transit.EventSpan = rs.DaylightDuration;
-                    Transit.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+x, DayWidth, (double)(xx - x));
+                    Transit.Rect = new System.Windows.Rect(ChartLeft+((nDay - 1) * DayWidth), ChartTop+nTop, DayWidth, (double)(nBottom - nTop));
                     alSunEvents.Add(Transit);
                 }
             }

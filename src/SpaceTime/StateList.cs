@@ -73,8 +73,8 @@ namespace BraveRel.SpaceTime
         }
 
         ///<summary>Initializes an instance of a StateList for the given state.</summary>
-		///<param name="stateCode">The state.</param>
-        public StateList(State stateCode)
+		///<param name="stateToMatch">The state.</param>
+        public StateList(State stateToMatch)
             : base()
         {
             m_strStatus = "OK";
@@ -90,7 +90,7 @@ namespace BraveRel.SpaceTime
                     // Unlike the country constructor, this one neither checks state status nor
                     // skips repeated codes, so every cached entry that matches both codes is
                     // added.
-                    if ((state.StateCode == stateCode.StateCode) && (state.CountryCode == stateCode.CountryCode))
+                    if ((state.StateCode == stateToMatch.StateCode) && (state.CountryCode == stateToMatch.CountryCode))
                     {
                         this.Add(state.StateID, state);
                     }

@@ -383,33 +383,33 @@ namespace BraveRel.SpaceTime
                         dtProbe = dtProbe.AddMonths(1);
                         dtProbe = dtProbe.AddDays(-1);
                         int nProbe = (int)dtProbe.DayOfWeek;
-                        int nReverse = 0;
+                        int nDay = 0;
                         if (nProbe == nDayIndex)
                         {
-                            nReverse = dtProbe.Day;
+                            nDay = dtProbe.Day;
 
                         }
                         if (nDayIndex > nProbe)
                         {
                             // For example, if the last day is Friday the 30th (5), lastSat gives
                             // 30-7+(6-5)=24.
-                            nReverse = dtProbe.Day - 7 + (nDayIndex - nProbe);
+                            nDay = dtProbe.Day - 7 + (nDayIndex - nProbe);
 
                         }
                         if (nDayIndex < nProbe)
                         {
                             // For example, if the last day is Tuesday the 31st (2), lastSun gives
                             // 31-(2-0)=29.
-                            nReverse = dtProbe.Day - (nProbe - nDayIndex);
+                            nDay = dtProbe.Day - (nProbe - nDayIndex);
 
                         }
                         if (spanRuleAt.Ticks == 0)
                         {
-                            dt = new DateTime(m_dtReferenceDate.Year, nMonth, nReverse, 0, 0, 0, 0);
+                            dt = new DateTime(m_dtReferenceDate.Year, nMonth, nDay, 0, 0, 0, 0);
                         }
                         else
                         {
-                            dt = new DateTime(m_dtReferenceDate.Year, nMonth, nReverse, spanRuleAt.Hours, spanRuleAt.Minutes, 0, 0);
+                            dt = new DateTime(m_dtReferenceDate.Year, nMonth, nDay, spanRuleAt.Hours, spanRuleAt.Minutes, 0, 0);
                         }
                     }
                     else
