@@ -27,7 +27,7 @@ namespace BraveRel.MapEngine
         }
         public override string ToString()
         {
-            return ((double)X).ToString() + "," + ((double)Y).ToString();
+            return X.ToString() + "," + Y.ToString();
         }
         /// <summary>
         /// Lets the clip code pass these directly as WPF Points.

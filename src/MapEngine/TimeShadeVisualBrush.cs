@@ -412,7 +412,7 @@ namespace BraveRel.MapEngine
         /// </summary>
         private double gmst(double jd)
         {
-            double t = (System.Math.Floor(jd + 0.5) - 0.5 - 2415020.0) / 36525.0;
+            double t = (System.Math.Floor(jd + 0.5) - 0.5 - 2415020.0) / BraveRel.SpaceTime.AstroTime.JulianCenturyConstant;
             double gmst = 6.6460656 + 2400.051262 * t + 2.581E-5 * t * t;
             t = jd + 0.5 - System.Math.Floor(jd + 0.5);
             gmst = gmst + t * 24.0 * 1.002737908;
@@ -565,7 +565,7 @@ namespace BraveRel.MapEngine
             double omega;
             double eclips;
 
-            t = (jd - 2415020.0) / 36525.0;
+            t = (jd - 2415020.0) / BraveRel.SpaceTime.AstroTime.JulianCenturyConstant;
             t2 = t * t;
             t3 = t2 * t;
 

@@ -254,7 +254,7 @@ namespace BraveRel.MapEngine
         {
             // Julian centuries from JD 2415020 to the preceding midnight (the Julian day starts at
             // noon, hence the ±0.5).
-            double tmp = (Math.Floor(jd + .5) - .5 - 2415020.0) / 36525;
+            double tmp = (Math.Floor(jd + .5) - .5 - 2415020.0) / AstroTime.JulianCenturyConstant;
             double sidtim0 = 6.6460656 + (2400.051262 * tmp) + .00002581 * tmp * tmp;
             tmp = jd + .5 - Math.Floor(jd + .5);
             // Adds the part of the day elapsed since midnight, scaled to sidereal hours.
@@ -285,8 +285,7 @@ namespace BraveRel.MapEngine
             else if (fGHADegrees < -180)
                 fGHADegrees += 360;
 
-            double Declination2 = Declination;
-            double DecRad = -Declination2 * ProjUtil.DEG_TO_RAD;
+            double DecRad = -Declination * ProjUtil.DEG_TO_RAD;
             double GHA = fGHADegrees * ProjUtil.DEG_TO_RAD;
             double costheta = Math.Cos(theta);
             double sintheta = -Math.Sin(theta);
@@ -389,7 +388,7 @@ namespace BraveRel.MapEngine
             *     AT THE TIME (JD).  ALSO RETURNED ARE THE RADIUS VECTOR          *
             *     AND TRUE LONGITUDE (DEGREES).                                   *
             ***********************************************************************/
-            double T = (jd - 2415020) / 36525;
+            double T = (jd - 2415020) / AstroTime.JulianCenturyConstant;
             double T2 = T * T;
             double T3 = T2 * T;
             double L = PlanetaryUtil.fixangle(279.69668 + 36000.76892 * T + 0.0003025 * T2);  /* Longitude */

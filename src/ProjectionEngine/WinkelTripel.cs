@@ -44,8 +44,8 @@ namespace BraveRel.ProjectionEngine
             {
                 xy.X = xy.Y = 0;
             }
-            xy.X = (float)(((double)xy.X + lp.X * m_cosphi) * 0.5);
-            xy.Y = (double)((xy.Y + lp.Y) * 0.5);
+            xy.X = (float)((xy.X + lp.X * m_cosphi) * 0.5);
+            xy.Y = (xy.Y + lp.Y) * 0.5;
 	    }
 
         /// <summary>

@@ -313,7 +313,7 @@ namespace BraveRel.SpaceTime
         /// </summary>
         private double MeanPhase(double fSDate, double fK)
         {
-            double fT = (fSDate - 2415020.0) / 36525;
+            double fT = (fSDate - 2415020.0) / AstroTime.JulianCenturyConstant;
             double flSqT = fT * fT;
             double flCubeT = flSqT * fT;
 
@@ -382,8 +382,6 @@ namespace BraveRel.SpaceTime
             // Misc variables
             double y, x, RA, DEC;
             double MoonPar;
-
-            double foutretval = default(double);
 
             Julian = md.JulianDate;
             // Calculations are based on the difference between the current Julian time and the Julian time of the epoch.
@@ -462,9 +460,7 @@ namespace BraveRel.SpaceTime
             md.SunAngDia = SunAng;
 
             // Return a value between 0 and 1 which represents the phase of the moon.
-            foutretval = PlanetaryUtil.fixangle(MoonAge) / 360.0;
-
-            return foutretval;
+            return PlanetaryUtil.fixangle(MoonAge) / 360.0;
         }
 
         /// <summary>

@@ -501,7 +501,7 @@ namespace BraveRel.SpaceTime
 			dblUtcOffset /= 60.0;
 			dblUtcOffset /= 24.0;
 
-			double dblT0Local = (dblT0UTCJ2000 - dblUtcOffset / 36525.0);
+			double dblT0Local = (dblT0UTCJ2000 - dblUtcOffset / AstroTime.JulianCenturyConstant);
 			double dblDeltaTMSE = ApproxDeltaT(dblT0UTCJ2000);	//	This is a legacy model
 			// ΔT is in seconds and is converted to centuries for the dynamical-time argument.
 			double dblT = dblT0Local + (dblDeltaTMSE * ProjUtil.secToT);
@@ -529,7 +529,7 @@ namespace BraveRel.SpaceTime
 				{
 					// Positions are sampled for the previous day, this day and the next day. One
 					// day is 1/36525 of a Julian century.
-					m.MoonPos(dblT + (j - 1) / 36525.0, ref stLoc);
+					m.MoonPos(dblT + (j - 1) / AstroTime.JulianCenturyConstant, ref stLoc);
 
 					EclToEqu(stLoc.l, stLoc.b, dblHObl, ref RA[j], ref Decl[j]);
 
@@ -557,7 +557,7 @@ namespace BraveRel.SpaceTime
 					//	model's accuracy.
 
 					//	Review MEEUS, p.99 has been followed
-					PlanetaryUtil.PlPosHi(dblT + (ii - 1) / 36525.0, ref stLoc);
+					PlanetaryUtil.PlPosHi(dblT + (ii - 1) / AstroTime.JulianCenturyConstant, ref stLoc);
 
 					//	Normalize L so that it lies between -pi/2 and 3*pi/2
 					stLoc.l = PlanetaryUtil.modpi2(stLoc.l + ProjUtil.PI);

@@ -168,7 +168,7 @@ namespace BraveRel.SpaceTime
                                   System.Windows.Media.Color.FromRgb(0, 0, 160), 5);
 
                 PlotRiseSetPair(0, ref gsc, ref aralSunEvents[_StartTime.DayOfYear-1], rs, rs.NightEnd, rs.NightBegin, _StartTime, SolarEvents.Night, 
-                                  System.Windows.Media.Color.FromRgb(0, 0, 64), 0);
+                                  m_clrNight, 0);
 
                 // When the sun never rises there is no transit, so no transit stops are added.
                 if (rs.Transit.SpecialCase != RiseSetSpecial.ALWAYS_BELOW)
@@ -201,7 +201,7 @@ namespace BraveRel.SpaceTime
                 // Next triad.
 
                 PlotRiseSetPair(0.33, ref gsc, ref aralSunEvents[_StartTime.DayOfYear - 1], rs, rs.NightEnd, rs.NightBegin, _StartTime, SolarEvents.Night,
-                                  System.Windows.Media.Color.FromRgb(0, 0, 64), 0);
+                                  m_clrNight, 0);
 
                 PlotRiseSetPair(0.33, ref gsc, ref aralSunEvents[_StartTime.DayOfYear - 1], rs, rs.Astronomical, rs.AstronomicalTwilight, _StartTime, SolarEvents.Astro,
                                   System.Windows.Media.Color.FromRgb(0, 0, 160), 0);
@@ -220,7 +220,7 @@ namespace BraveRel.SpaceTime
 
                 // Next triad.
                 PlotRiseSetPair(0.66, ref gsc, ref aralSunEvents[_StartTime.DayOfYear - 1], rs, rs.NightEnd, rs.NightBegin, _StartTime, SolarEvents.Night,
-                                  System.Windows.Media.Color.FromRgb(0, 0, 64), 0);
+                                  m_clrNight, 0);
 
                 PlotRiseSetPair(0.66, ref gsc, ref aralSunEvents[_StartTime.DayOfYear - 1], rs, rs.Astronomical, rs.AstronomicalTwilight, _StartTime, SolarEvents.Astro,
                                   System.Windows.Media.Color.FromRgb(0, 0, 160), 0);
@@ -295,7 +295,7 @@ namespace BraveRel.SpaceTime
                     if (se == SolarEvents.Day) 
                     { 
                         ChartEventArgs Transit = new ChartEventArgs();
-                        Transit.Order = (int)0;
+                        Transit.Order = 0;
                         Transit.ChartEventDesc = "Transit";
                         Transit.Event = rs.Transit.EventTime;            
                         Transit.ChartEventSpanDesc = "Daylight";
@@ -328,7 +328,7 @@ namespace BraveRel.SpaceTime
                 if (se == SolarEvents.Day || rs.Sunrise.SpecialCase == RiseSetSpecial.ALWAYS_ABOVE)
                 {
                     ChartEventArgs Transit = new ChartEventArgs();
-                    Transit.Order = (int)0;
+                    Transit.Order = 0;
                     Transit.ChartEventDesc = "Transit";
                     Transit.Event = rs.Transit.EventTime;            
                     Transit.ChartEventSpanDesc = "Daylight";

@@ -106,7 +106,6 @@ namespace BraveRel.SpaceTime
         private bool ContainsStateCode(string strStateCode)
         {
             State curState = null;
-            bool bretVal = true;
             // This is a linear scan over the list, so the country constructor does work that grows
             // with the square of the number of states it adds.
             foreach (KeyValuePair<Guid, State> pair in this)
@@ -114,13 +113,11 @@ namespace BraveRel.SpaceTime
                 curState = pair.Value;
                 if (curState.StateCode == strStateCode)
                 {
-                    bretVal = true;
-                    return bretVal;
+                    return true;
                 }
             }
 
-            bretVal = false;
-            return bretVal;
+            return false;
         }
 
 
