@@ -31,9 +31,9 @@ namespace BraveRel.Tellenix
         /// </summary>
         public int CompareTo(object obj)
         {
-            AOGCountdownControl obj2 = obj as AOGCountdownControl;
+            AOGCountdownControl other = obj as AOGCountdownControl;
             return this.ClockSettings.CountdownClockSettings.EventDateTime.CompareTo(
-                         obj2.ClockSettings.CountdownClockSettings.EventDateTime);
+                         other.ClockSettings.CountdownClockSettings.EventDateTime);
         }
 
         public ClockSettings ClockSettings

@@ -29,8 +29,8 @@ namespace BraveRel.Tellenix
             Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog {
                 Multiselect = false
             };
-            bool? nullable = dialog.ShowDialog();
-            if ((nullable.GetValueOrDefault() == true) && nullable.HasValue)
+            bool? bResult = dialog.ShowDialog();
+            if ((bResult.GetValueOrDefault() == true) && bResult.HasValue)
             {
                 this.txtAirportDataPath.Text = dialog.FileName;
             }
@@ -42,8 +42,8 @@ namespace BraveRel.Tellenix
                 StartingColor = this.m_clrLineConnectorColor,
                 Owner = this
             };
-            bool? nullable = dialog.ShowDialog();
-            if (nullable.HasValue && nullable.Value)
+            bool? bResult = dialog.ShowDialog();
+            if (bResult.HasValue && bResult.Value)
             {
                 this.m_clrLineConnectorColor = dialog.SelectedColor;
                 this.rectConnectorColor.Fill = new SolidColorBrush(this.m_clrLineConnectorColor);
@@ -55,8 +55,8 @@ namespace BraveRel.Tellenix
             Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog {
                 Multiselect = false
             };
-            bool? nullable = dialog.ShowDialog();
-            if ((nullable.GetValueOrDefault() == true) && nullable.HasValue)
+            bool? bResult = dialog.ShowDialog();
+            if ((bResult.GetValueOrDefault() == true) && bResult.HasValue)
             {
                 this.txtPolledFile.Text = dialog.FileName;
             }
@@ -67,8 +67,8 @@ namespace BraveRel.Tellenix
             Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog {
                 Multiselect = false
             };
-            bool? nullable = dialog.ShowDialog();
-            if ((nullable.GetValueOrDefault() == true) && nullable.HasValue)
+            bool? bResult = dialog.ShowDialog();
+            if ((bResult.GetValueOrDefault() == true) && bResult.HasValue)
             {
                 this.txtStaticFile.Text = dialog.FileName;
             }
@@ -79,8 +79,8 @@ namespace BraveRel.Tellenix
             BraveRel.Controls.AEClockControl clock = new BraveRel.Controls.AEClockControl {
                 ClockSettings = new BraveRel.Controls.ClockSettings(App.g_AESpaceTimeData.DefaultCornerClockSettings, BraveRel.SpaceTime.SpaceTimeManager.GetCity("UTC", "EARTH"))
             };
-            bool? nullable = new ClockProperties(clock, null, null, false) { Owner = Application.Current.Windows[0] }.ShowDialog();
-            if ((nullable.GetValueOrDefault() == true) && nullable.HasValue)
+            bool? bResult = new ClockProperties(clock, null, null, false) { Owner = Application.Current.Windows[0] }.ShowDialog();
+            if ((bResult.GetValueOrDefault() == true) && bResult.HasValue)
             {
                 App.g_AESpaceTimeData.DefaultCornerClockSettings.CopySettings(clock.ClockSettings);
             }
@@ -128,15 +128,15 @@ namespace BraveRel.Tellenix
         {
             get
             {
-                int num = Properties.Settings.Default.AOGCountdownPanelHeight;
+                int nHeight = Properties.Settings.Default.AOGCountdownPanelHeight;
                 try
                 {
-                    num = int.Parse(this.txtPanelHeight.Text);
+                    nHeight = int.Parse(this.txtPanelHeight.Text);
                 }
                 catch
                 {
                 }
-                return num;
+                return nHeight;
             }
             set
             {
@@ -152,7 +152,7 @@ namespace BraveRel.Tellenix
             }
             set
             {
-                this.chkFixheight.IsChecked = new bool?(value);
+                this.chkFixheight.IsChecked = value;
             }
         }
 
@@ -160,15 +160,15 @@ namespace BraveRel.Tellenix
         {
             get
             {
-                double num = Properties.Settings.Default.LineConnectorWidth;
+                double fWidth = Properties.Settings.Default.LineConnectorWidth;
                 try
                 {
-                    num = double.Parse(this.txtConnectorWidth.Text);
+                    fWidth = double.Parse(this.txtConnectorWidth.Text);
                 }
                 catch
                 {
                 }
-                return num;
+                return fWidth;
             }
             set
             {
@@ -205,15 +205,15 @@ namespace BraveRel.Tellenix
         {
             get
             {
-                int num = Properties.Settings.Default.LabelFilePollingInterval;
+                int nInterval = Properties.Settings.Default.LabelFilePollingInterval;
                 try
                 {
-                    num = int.Parse(this.txtPollingInterval.Text);
+                    nInterval = int.Parse(this.txtPollingInterval.Text);
                 }
                 catch
                 {
                 }
-                return num;
+                return nInterval;
             }
             set
             {
@@ -225,15 +225,15 @@ namespace BraveRel.Tellenix
         {
             get
             {
-                int num = Properties.Settings.Default.NumberOfPollingRetries;
+                int nRetries = Properties.Settings.Default.NumberOfPollingRetries;
                 try
                 {
-                    num = int.Parse(this.txtNumberOfRetires.Text);
+                    nRetries = int.Parse(this.txtNumberOfRetires.Text);
                 }
                 catch
                 {
                 }
-                return num;
+                return nRetries;
             }
             set
             {

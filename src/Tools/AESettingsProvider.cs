@@ -51,8 +51,6 @@ namespace BraveRel.Tools
 	        this.SetSettingsPath();
             string section = "<configuration>\n\t<userSettings>\n\t\t<BraveRel.Properties.Settings>";
 
-	        string strVersion = GetCurrentVersionNumber();
-
 	        foreach (System.Configuration.SettingsPropertyValue propvalue in collection)
 	        {
 		        System.Diagnostics.Trace.WriteLine(propvalue.Name);
@@ -111,8 +109,7 @@ namespace BraveRel.Tools
 
             foreach (System.Configuration.SettingsProperty prop in collection)
 	        {
-		        System.Configuration.SettingsPropertyValue propVal = GetPropertyValue(prop, strVersion);
-		        retcol.Add(propVal);
+		        retcol.Add(GetPropertyValue(prop, strVersion));
 	        }
 	        return retcol;
         }
@@ -154,21 +151,21 @@ namespace BraveRel.Tools
         {
 	        // Both attributes are read whichever scope is asked for, so every query also validates
 	        // the property: marked with both scopes or with neither throws.
-	        bool flag = prop.Attributes[typeof(System.Configuration.ApplicationScopedSettingAttribute)] != null;
-	        bool flag2 = prop.Attributes[typeof(System.Configuration.UserScopedSettingAttribute)] != null;
-	        if (flag2 && flag)
+	        bool bAppScoped = prop.Attributes[typeof(System.Configuration.ApplicationScopedSettingAttribute)] != null;
+	        bool bUserScoped = prop.Attributes[typeof(System.Configuration.UserScopedSettingAttribute)] != null;
+	        if (bUserScoped && bAppScoped)
 	        {
 		        throw new System.Exception("Can't mark a setting as User and Application-scoped: " + prop.Name);
 	        }
-	        if (flag2 || flag)
+	        if (bUserScoped || bAppScoped)
 	        {
 		        if (attributeType == typeof(System.Configuration.ApplicationScopedSettingAttribute))
 		        {
-			        return flag;
+			        return bAppScoped;
 		        }
 		        if (attributeType == typeof(System.Configuration.UserScopedSettingAttribute))
 		        {
-			        return flag2;
+			        return bUserScoped;
 		        }
 		        // Reached only when attributeType is neither scope attribute type; a property that
 		        // carries a valid scope is then still reported as not matching.
@@ -193,8 +190,7 @@ namespace BraveRel.Tools
         private string GetCurrentVersionNumber()
         {
 	        System.Reflection.AssemblyName name = System.Reflection.Assembly.GetExecutingAssembly().GetName();
-	        string text1 = name.Version.Major + "." + name.Version.Minor;
-            return text1;
+	        return name.Version.Major + "." + name.Version.Minor;
         }
 
         public System.Configuration.SettingsPropertyValue GetPreviousVersion(System.Configuration.SettingsContext context, System.Configuration.SettingsProperty prop)

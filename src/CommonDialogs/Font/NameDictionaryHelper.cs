@@ -27,7 +27,7 @@ namespace BraveRel.CommonDialogs.Font
 			// Starting at -1 means the first entry is taken even with relatedness 0, so a
 			// non-empty dictionary always yields some name; an empty one yields an empty string.
 			int best = -1;
-			string bestTag = string.Empty;
+			string bestName = string.Empty;
 			foreach (KeyValuePair<XmlLanguage,string> pair in nameDictionary)
 			{
 				int relatedness = GetRelatedness(pair.Key, userLang);
@@ -36,10 +36,10 @@ namespace BraveRel.CommonDialogs.Font
 				if (relatedness > best)
 				{
 					best = relatedness;
-					bestTag = pair.Value;
+					bestName = pair.Value;
 				}
 			}
-			return bestTag;
+			return bestName;
 		}
 
 		/// <summary>
@@ -55,7 +55,7 @@ namespace BraveRel.CommonDialogs.Font
 				return result;
 
 			int best = -1;
-			string bestTag = string.Empty;
+			string bestName = string.Empty;
 			XmlLanguage userLang = XmlLanguage.GetLanguage(CultureInfo.CurrentUICulture.IetfLanguageTag);
 			int relatedness;
 			foreach (KeyValuePair<CultureInfo,string> pair in nameDictionary)
@@ -64,10 +64,10 @@ namespace BraveRel.CommonDialogs.Font
 				if (relatedness > best)
 				{
 					best = relatedness;
-					bestTag = pair.Value;
+					bestName = pair.Value;
 				}
 			}
-			return bestTag;
+			return bestName;
 		}
 
 		/// <summary>
