@@ -19,15 +19,13 @@ namespace BraveRel.Tools
         public static string UTF8ByteArrayToString(byte[] characters)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            string constructedString = encoding.GetString(characters);
-            return (constructedString);
+            return encoding.GetString(characters);
         }
 
         public static Byte[] StringToUTF8ByteArray(string pXmlString)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            Byte[] byteArray = encoding.GetBytes(pXmlString);
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
         }
 
         public static string SerializeToXml(System.Object obj, System.Type objType)
@@ -37,14 +35,11 @@ namespace BraveRel.Tools
             try
             {
                 //create the xml string from the object ...
-                string strOutXMLString = null;
                 var memoryStream = new MemoryStream();
                 var xs = new XmlSerializer(objType);
                 var xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
                 xs.Serialize(xmlTextWriter, obj);
-                memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
-                strOutXMLString = UTF8ByteArrayToString(memoryStream.ToArray());
-                return strOutXMLString;
+                return UTF8ByteArrayToString(memoryStream.ToArray());
             }
             catch (System.Exception ex)
             {

@@ -13,7 +13,7 @@ namespace BraveRel.Tests
         {
             // Meeus, Astronomical Algorithms, example 47.a: 1992 April 12, 0h TD.
             PlanetaryUtil.TSVECTOR s = new PlanetaryUtil.TSVECTOR();
-            new Moon().MoonPos((2448724.5 - 2451545.0) / 36525.0, ref s);
+            new Moon().MoonPos((2448724.5 - AstroTime.J2000Constant) / AstroTime.JulianCenturyConstant, ref s);
             Assert.Equal(133.162655, s.l * ProjUtil.RAD_TO_DEG, 2);
             Assert.Equal(-3.229126, s.b * ProjUtil.RAD_TO_DEG, 2);
             Assert.Equal(368409.7, s.r, 0);

@@ -214,7 +214,7 @@ namespace BraveRel.Dialogs.AddCity {
             BraveRel.Geocoordinates geocoordinates = new BraveRel.Geocoordinates();
             geocoordinates.Latitude = this.m_fLat;
             geocoordinates.Longitude = this.m_fLon;
-            geocoordinates.Owner = ((System.Windows.Window)(((System.Windows.Navigation.NavigationWindow)(this.Parent))));
+            geocoordinates.Owner = ((System.Windows.Navigation.NavigationWindow)(this.Parent));
             System.Nullable<bool> dialogResult = geocoordinates.ShowDialog();
             if (((dialogResult.GetValueOrDefault() == true) 
                         && dialogResult.HasValue)) {
