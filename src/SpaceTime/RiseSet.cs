@@ -111,26 +111,24 @@ namespace BraveRel.SpaceTime
 		{
 			get
 			{
-				// This reads the fields, not the properties, so it only reflects values already
-				// computed by an earlier access to Sunrise, Sunset or another sun property.
-				if (m_rsiSunrise.SpecialCase == RiseSetSpecial.NONE && m_rsiSunset.SpecialCase == RiseSetSpecial.NONE)
+				if (Sunrise.SpecialCase == RiseSetSpecial.NONE && Sunset.SpecialCase == RiseSetSpecial.NONE)
 				{
-					if (m_rsiSunset.EventTime < m_rsiSunrise.EventTime)
+					if (Sunset.EventTime < Sunrise.EventTime)
 					{
 						// Times are UTC, so sunset can fall before sunrise when daylight spans UTC
 						// midnight. For example, rise 22:00 and set 04:00 gives 24 h - 18 h = 6 h.
-						return (new TimeSpan(24, 0, 0) - (m_rsiSunrise.EventTime - m_rsiSunset.EventTime));
+						return (new TimeSpan(24, 0, 0) - (Sunrise.EventTime - Sunset.EventTime));
 					}
-					else if (m_rsiSunset.EventTime == m_rsiSunrise.EventTime)
+					else if (Sunset.EventTime == Sunrise.EventTime)
 					{
 						return (new TimeSpan(24, 0, 0));
 					}
 					else
 					{
-						return (m_rsiSunset.EventTime - m_rsiSunrise.EventTime);
+						return (Sunset.EventTime - Sunrise.EventTime);
 					}
 				}
-				else if (m_rsiSunrise.SpecialCase == RiseSetSpecial.ALWAYS_ABOVE)
+				else if (Sunrise.SpecialCase == RiseSetSpecial.ALWAYS_ABOVE)
 				{
 					return (new TimeSpan(24, 0, 0));
 				}
