@@ -121,8 +121,8 @@ namespace BraveRel.Controls
                 }
 
                 // Between full moon and the next new moon the shadow is turned 180 degrees about
-                // the image centre so it covers the other side. The angle is never reset here, so
-                // once turned it stays turned on later layouts.
+                // the image centre so it covers the other side; otherwise it is not turned.
+                MoonCoverTransform.Angle                = 0;
                 if (this.FreezeTime >= (new AstroTime(moonData.FullMoon)).DT)
                 {
                     if (this.FreezeTime < (new AstroTime(moonData.NextNewMoon)).DT)
