@@ -285,7 +285,6 @@ namespace BraveRel.SpaceTime
                     try
                     {
                         City city = new City(strCitySettings);
-                        m_alUserAddedCities.Add(city);
 
                         // A user-added city is registered in the shared city table before any
                         // clock settings are read, so a clock whose CityKey names a user-added
@@ -296,9 +295,9 @@ namespace BraveRel.SpaceTime
                         }
 
                         // Dictionary Add throws on a key already present; the catch below logs it
-                        // and moves on, and the city has already been added to m_alUserAddedCities
-                        // by then.
+                        // and moves on, and the city is not added to m_alUserAddedCities.
                         SpaceTimeManager.g_lstCities.Add(city.CityKey, city);
+                        m_alUserAddedCities.Add(city);
                     }
                     catch (Exception ex)
                     {

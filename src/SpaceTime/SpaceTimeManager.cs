@@ -323,7 +323,7 @@ namespace BraveRel.SpaceTime
 
         /// <summary>
         /// Returns "OK" or the exception message. If the dictionary Add throws on a duplicate key,
-        /// the city has already been appended to UserAddedCities.
+        /// the city is not appended to UserAddedCities.
         /// </summary>
         public static string AddUserCity(City city)
         {
@@ -332,8 +332,8 @@ namespace BraveRel.SpaceTime
             try
             {
                 city.UserCity = true;
-                App.g_AESpaceTimeData.UserAddedCities.Add(city);
                 g_lstCities.Add(city.CityKey, city);
+                App.g_AESpaceTimeData.UserAddedCities.Add(city);
                 
             }
             catch (Exception objE)
